@@ -1,0 +1,7 @@
+public interface IMissionClaimer
+{
+    /// <summary>
+    /// Receives the Mission being claimed.
+    /// </summary>
+    void Claim(Mission mission);
+}

@@ -1,0 +1,7 @@
+public interface IUnitSelectorCaller
+{
+    /// <summary>
+    /// Called with the Unit that is selected.
+    /// </summary>
+    void Refresh(Unit selected);
+}
