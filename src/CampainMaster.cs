@@ -232,7 +232,7 @@ public class CampainMaster : MonoParser, ParserInterface, IPopupChecker
 
         // Descending by GetSort. Subtraction can overflow only if sort values are near the int
         // limits.
-        result.Sort((CampainUnit a, CampainUnit b)=> { return b.GetUnit().GetSort() - a.GetUnit().GetSort(); });
+        result.Sort((CampainUnit a, CampainUnit b)=> { return (int)(b.GetUnit().GetSort() - a.GetUnit().GetSort()); });
 
         return result;
     }
@@ -850,7 +850,7 @@ public class CampainMaster : MonoParser, ParserInterface, IPopupChecker
 
     static void SortUnits()
     {
-        SaveManager.Instance.GetSave().units.Sort((Unit x, Unit y) => { return y.GetSort() - x.GetSort(); });
+        SaveManager.Instance.GetSave().units.Sort((Unit x, Unit y) => { return (int)(y.GetSort() - x.GetSort()); });
     }
 
     public void RefreshUnit(CampainUnit campainUnit)

@@ -1,7 +1,7 @@
 [System.Serializable]
 public class Faction
 {
-    public enum Type { Player, Enemy, None }
+    public enum Type { Player, Enemy, None, Friend = Player }
     public string Name;
     public Type type;
 
