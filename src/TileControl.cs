@@ -305,7 +305,7 @@ public class TileControl : HitBehavior
     /// </summary>
     public UnitControl ShowUnit(Unit unit, string party)
     {
-        var obj = Instantiate(unitPrefab, unitParent.transform);
+        var obj = Instantiate(this.unitPrefab, unitParent.transform);
         var unitControl = obj.GetComponent<UnitControl>();
         var unitPrefab = unit.UnitPrefab;
         var characterPrefab = Instantiate(gameMaster.AutoCharacter, unitControl.characterPlacer.transform);
