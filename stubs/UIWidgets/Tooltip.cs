@@ -1,0 +1,22 @@
+// Stand-in for the UIWidgets tooltip: keeps what it shows so the host can print it.
+using UnityEngine;
+
+namespace Unitycoding.UIWidgets
+{
+    public class Tooltip : MonoBehaviour
+    {
+        public string text;
+        public Sprite icon;
+        public float width;
+        public bool showBackground;
+        public bool isVisible;
+
+        public void Show(string text, Sprite icon, float width, bool showBackground)
+        {
+            this.text = text; this.icon = icon; this.width = width; this.showBackground = showBackground;
+            isVisible = true;
+        }
+
+        public void Close() { isVisible = false; }
+    }
+}
