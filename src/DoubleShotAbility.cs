@@ -1,0 +1,30 @@
+/// <summary>
+/// Bow users who do not shoot twice already: two shots per attack for the rest of the turn. The AI
+/// scores it 5 while an enemy is within attack range.
+/// </summary>
+public class DoubleShotAbility : Ability
+{
+    protected override void OnCastAction(UnitControl unit)
+    {
+        unit.AddEffect(new DoubleShotEffect(1));
+    }
+
+    public override bool CanCast(UnitControl unitControl)
+    {
+        return unitControl.distanceAttack() && !unitControl.hasActiveEffect("DoubleShotEffect");
+    }
+
+    protected override int AI(UnitControl caster)
+    {
+        if (caster.RangeToNearestEnemy() > caster.RangeAttack)
+        {
+            return -1;
+        }
+        return 5;
+    }
+
+    public override string GetVisualEffect()
+    {
+        return "top_2";
+    }
+}

@@ -1,0 +1,24 @@
+/// <summary>
+/// Two shots per attack. Permanent by default (a unit's own trait); DoubleShotAbility grants it for
+/// one turn.
+/// </summary>
+public class DoubleShotEffect : Effect
+{
+    private readonly int turns;
+
+    public DoubleShotEffect(int turns = -1)
+    {
+        this.turns = turns;
+        ResetCooldown();
+    }
+
+    protected override int BaseCooldown()
+    {
+        return turns;
+    }
+
+    internal override int getBonus(UnitControl unit, string field)
+    {
+        return field == UnitControl.ATTACKS_PER_HIT ? 1 : 0;
+    }
+}
