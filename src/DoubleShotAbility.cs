@@ -1,5 +1,5 @@
 /// <summary>
-/// Bow users who do not shoot twice already: two shots per attack for the rest of the turn. The AI
+/// Ranged units that do not shoot twice already: two shots per attack for the rest of the turn. The AI
 /// scores it 5 while an enemy is within attack range.
 /// </summary>
 public class DoubleShotAbility : Ability
@@ -11,7 +11,7 @@ public class DoubleShotAbility : Ability
 
     public override bool CanCast(UnitControl unitControl)
     {
-        return unitControl.distanceAttack() && !unitControl.hasActiveEffect("DoubleShotEffect");
+        return unitControl.RangeAttack > 1 && !unitControl.hasActiveEffect("DoubleShotEffect");
     }
 
     protected override int AI(UnitControl caster)

@@ -19,7 +19,7 @@ public class SaveManager
     private const int BOSS_COST_STEP = 50;
     private const int BOSS_EVENT_TURNS = 3;
     private const int INCOME = 10;
-    private const string WIN_SCENE = "Victory";
+    private const string WIN_SCENE = "Gameover";
 
     private static SaveManager instance;
     private Save save;

@@ -48,13 +48,13 @@ public class UnitPrefabs
     }
 
     /// <summary>
-    /// Weak variants have a budget of 40, strong ones 100, others 60 and a boss 220, plus two per
+    /// Weak variants have a budget of 40, strong ones 100, others 60 and a boss 150, plus two per
     /// campaign turn. Special variants carry their ability.
     /// </summary>
     public Unit MakeEnemy(Unit.Type type, Unit.EnemyType enemyType)
     {
         string variant = enemyType.ToString();
-        int budget = type == Unit.Type.Boss ? 220 : variant.StartsWith("Week_") ? 40 : variant.StartsWith("Strong_") ? 100 : 60;
+        int budget = type == Unit.Type.Boss ? 150 : variant.StartsWith("Week_") ? 40 : variant.StartsWith("Strong_") ? 100 : 60;
         string ability = type == Unit.Type.Mage ? "FireballAbility" : null;
         switch (enemyType)
         {
@@ -108,7 +108,7 @@ public class UnitPrefabs
             {
                 prefab.defense += 5;
             }
-            else if (roll == 2)
+            else if (roll <= 2)
             {
                 prefab.hits++;
             }
