@@ -7,6 +7,7 @@ public static class MenuScene
     public static void Build()
     {
         Kit.Camera();
+        Kit.LoadDatabase(Kit.Add<Database>(Kit.Obj("Database")));
         GameObject canvas = Kit.Canvas();
         Kit.Text("Title", canvas, "Main menu");
         CampainMenu m = Kit.Add<CampainMenu>(canvas);
