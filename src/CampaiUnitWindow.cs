@@ -17,6 +17,7 @@ public class CampaiUnitWindow : CampainWindow
         unitName.text = campainUnit.unit.UnitPrefab.name;
         // The editor works on the unit's own look, so its changes are kept in the save.
         unitEditor.unitLook = campainUnit.unit.UnitPrefab.unitLook;
+        unitEditor.Weapon = unitEditor.unitLook.Weapon1H;
         unitEditor.unitLookDatabase = CampainMaster.Instance.UnitLookDatabase;
         unitEditor.Render();
     }

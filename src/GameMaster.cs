@@ -269,7 +269,8 @@ public class GameMaster : MonoBehaviour, ParserInterface, IInventoryReciever
             HoldTab = false;
         }
 
-        if (Input.GetKeyDown(KeyCode.Space))
+        // Not while deploying: PlayerNextTurn would zero the points of the units already placed.
+        if (Input.GetKeyDown(KeyCode.Space) && !deployingUnits)
         {
             PlayerNextTurn();
         }

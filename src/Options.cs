@@ -124,9 +124,6 @@ public class Options : MonoBehaviour
             currentid = resolutionsOptions.Count - 1;
         }
 
-        // This extra option has no entry in resolutionsValues, so the dropdown holds one more item
-        // than the list. Choosing the last item would index past the end.
-        resolutionsOptions.Add(new Dropdown.OptionData {text = current});
         resolutions.AddOptions(resolutionsOptions);
         resolutions.value = currentid;
         LoadOptions();

@@ -131,12 +131,20 @@ public class SaveManager
     public void AddMoney(int amount)
     {
         save.Gold += amount;
+        MoneyChanged();
     }
 
     public void SubMoney(int amount)
     {
         save.Gold -= amount;
         save.Normalize();
+        MoneyChanged();
+    }
+
+    // Redraws the campaign's gold (the IUpdateMoney listener) when a campaign is open.
+    void MoneyChanged()
+    {
+        if (CampainMaster.HasInstance()) CampainMaster.Instance.RefreshMoney();
     }
 
     public PlaceProgress GetPlaceProgress()
@@ -299,8 +307,8 @@ public class SaveManager
                 save.AddUnit(reword.unit);
                 break;
             case Reword.RewordType.TILE:
-                // A fallen Home tile comes back as an empty plot with the reword's sprite.
-                CampainTileData tile = Rise(GetTiles(Mission.Place.Home));
+                // A fallen Home tile (else a wild one) comes back as an empty plot with the reword's sprite; built tiles are kept.
+                CampainTileData tile = Rise(GetTiles(Mission.Place.Home)?.FindAll(x => !x.Present || x.building.type == Building.Type.Nothing));
                 if (tile != null)
                 {
                     tile.SetBuilding(GetBuilding(Building.Type.Empty));

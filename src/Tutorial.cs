@@ -46,6 +46,11 @@ public static class Tutorial
         }
         save.tutorialSteps.Add(step);
         SaveManager.Instance.AddNotification(Notification.Type.JustText, storyMessage ? "News" : "Tutorial", text);
+        // Shown at once in the campaign: callers such as SkipTurn add it after their own refresh.
+        if (CampainMaster.HasInstance())
+        {
+            CampainMaster.Instance.ShowNotifications();
+        }
     }
 
     /// <summary>
