@@ -842,14 +842,13 @@ public class GameMaster : MonoBehaviour, ParserInterface, IInventoryReciever
     }
 
     /// <summary>
-    /// Build runs on this object before the new scene loads; the new scene's GameMaster builds
-    /// again in its own Awake.
+    /// The active battle is queued again, so the new scene's GameMaster builds it in its own Awake.
     /// </summary>
     public void Reload()
     {
         loading.SetActive(true);
         SceneManager.LoadScene("Combat");
-        Build();
+        BattleRunner.AddBattle(ActiveBattle);
     }
 
     private void Build()

@@ -181,7 +181,7 @@ public class PeacefulSolution : MonoBehaviour, ParserInterface
     public void Magic()
     {
         save.SubItem("magic_gem", 1);
-        posion.interactable = false;
+        magic.interactable = false;
         if (CheckWin(TrueMagicChance))
         {
             Win();
@@ -231,7 +231,7 @@ public class PeacefulSolution : MonoBehaviour, ParserInterface
         // Suggestion uses no item. Instead it spends all action points of the first unit that has
         // the skill.
         battle.PlayerParty.units.Find(x => x.UnitPrefab.HasSkill("SuggestionAbility")).UnitState.points = 0;
-        magic.interactable = false;
+        suggesstion.interactable = false;
         if (CheckWin(TrueSugesstionChance))
         {
             Win();

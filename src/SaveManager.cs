@@ -96,6 +96,8 @@ public class SaveManager
         {
             save.deal = null;
         }
+        // Sprites are not in the file: each tile's building takes its icon from the Database again.
+        save.tiles.ForEach(bag => bag.tiles.ForEach(t => t.building.icon = GetBuilding(t.building.type).icon));
     }
 
     public void SaveGame()

@@ -1,9 +1,12 @@
 using System.Collections.Generic;
+using Assets.HeroEditor.Common.CharacterScripts;
+using HeroEditor.Common.Enums;
 using UnityEngine;
 
 /// <summary>
 /// Puts a UnitLook on a character: each renderer in parts is named as a UnitLook field and gets
-/// the sprite at that field's index.
+/// the sprite at that field's index. The character's weapon type follows the weapon worn: a bow
+/// (Riser) shoots, a two-handed weapon alone casts magic, anything else strikes in melee.
 /// </summary>
 public class UnitLookAssigner : MonoBehaviour
 {
@@ -16,6 +19,12 @@ public class UnitLookAssigner : MonoBehaviour
     public void AssignLook(UnitLook look, UnitLookDatabase db)
     {
         this.look = look;
+        Character character = GetComponent<Character>();
+        if (character != null)
+        {
+            character.WeaponType = look.Riser >= 0 ? WeaponType.Bow
+                : look.Weapon2H >= 0 && look.Weapon1H < 0 ? WeaponType.Firearms2H : WeaponType.Melee1H;
+        }
         foreach (SpriteRenderer part in parts)
         {
             int index = (int)typeof(UnitLook).GetField(part.name).GetValue(look);

@@ -50,7 +50,7 @@ public class BattleFlowTests
         Assert.NotEqual(before, Units("enemy").Select(u => u.tile).ToArray());
         Assert.All(Units("player"), u => Assert.Equal(u.MaxPoints, u.Points));
         Assert.All(Units("enemy"), u => Assert.True(u.AIProcessed));
-        g.Do("press Canvas/HUD/UnitList/Units/UnitPanel(Clone)#" + (Units("player").ToList().IndexOf(selected) + 1) + "/Select Click");
+        g.Do("click Canvas/HUD/UnitList/Units/UnitPanel(Clone)#" + (selected.tile.x + 1) + "/Select"); // panels in deploy order
         Assert.Contains("Canvas/Effects/BaseBonusEffect/Cooldown: \"1\"", g.Do("frames 1", "show Canvas/Effects"));
     }
 
@@ -115,5 +115,101 @@ public class BattleFlowTests
         Assert.Contains("Canvas/Win/Text: \"Victory!\"", won);
         Assert.Equal(2000 - cost + 10, Game.Save.Gold); // the price, then the turn's income
         Assert.Equal("map:1 potion_big:1", string.Join(" ", Game.Save.items.Select(i => i.id + ":" + i.amount)));
+    }
+
+    [Theory]
+    [InlineData(Reword.RewordType.GOLD)]
+    [InlineData(Reword.RewordType.ITEM)]
+    [InlineData(Reword.RewordType.KINGDOM)]
+    public void WinAppliesTheRewardSkillPointsStatisticsReputationAndReturns(Reword.RewordType type)
+    {
+        using var g = new Game("MainMenu");
+        g.Do(Campaign("unit_1", "unit_2"));
+        Game.Save.missions.ForEach(m => m.reword = new Reword(type, "r") { amount = 90, item = new ItemJar("potion_big", 1), place = Mission.Place.Snow });
+        int missions = Game.Save.missions.Count;
+        var rep = Game.Save.placeProgress.ToDictionary(p => p.place, p => p.Progress);
+        g.Do("click Windows/AttackWindow/AttackButton", "wait 3", "click Map/Tile_0_0", "click Map/Tile_1_0", "wait 1");
+        string end = g.Do("click Canvas/ConsoleButton", "type Canvas/Console/Input win_battle", "wait 1", "show Canvas/Win");
+        Assert.Contains("Canvas/Win/Text: \"Victory!\"", end);
+        Save s = Game.Save;
+        Assert.Equal(missions - 1, s.missions.Count);
+        Assert.Equal(type == Reword.RewordType.GOLD ? 200 : type == Reword.RewordType.KINGDOM ? 120 : 110, s.Gold); // 100 + reward + income (more with a kingdom)
+        Assert.Equal(type == Reword.RewordType.ITEM, s.items.Exists(i => i.id == "potion_big"));
+        Assert.Equal(type == Reword.RewordType.KINGDOM, s.GetPlaceProgress(Mission.Place.Snow).faction == Faction.Type.Player);
+        Assert.Equal(2, s.units.Count(u => u.UnitPrefab.skillPoints == 1)); // the two that fought
+        Assert.Equal(1, s.units.Find(u => u.Important).UnitPrefab.skillPoints);
+        Assert.Equal((1, 1, 0), (s.statistics.Battles, s.statistics.WinBattles, s.statistics.LostBattles));
+        Assert.True(s.lastBattleWon);
+        Assert.Contains(s.placeProgress, p => !p.PlayerCapital && p.Progress > rep[p.place]); // the mission's island
+        Assert.Contains("GUI/Gold: \"" + s.Gold + "\"", g.Do("click Canvas/Win/Continue", "wait 2", "show GUI/Gold"));
+    }
+
+    [Fact]
+    public void SurrenderLosesTheBattleAndItsUnitsOrTheGameWithTheKing()
+    {
+        using var g = new Game("MainMenu");
+        g.Do(Campaign("unit_2", "unit_3"));
+        int missions = Game.Save.missions.Count;
+        var rep = Game.Save.placeProgress.ToDictionary(p => p.place, p => p.Progress);
+        g.Do("click Windows/AttackWindow/AttackButton", "wait 3", "click Map/Tile_0_0", "click Map/Tile_1_0", "wait 1");
+        Assert.Contains("Canvas/ExitMenu/Surrender: [button]", g.Do("key Escape", "show Canvas/ExitMenu"));
+        Assert.DoesNotContain("ExitMenu", g.Do("key Escape", "show Canvas"));
+        string end = g.Do("click Canvas/Actions/Menu", "click Canvas/ExitMenu/Surrender", "wait 2", "show Canvas");
+        Assert.Contains("Canvas/Lose/Text: \"Defeat!\"", end);
+        Assert.DoesNotContain("ExitMenu", end);
+        Save s = Game.Save;
+        Assert.Equal((1, 0, 1), (s.statistics.Battles, s.statistics.WinBattles, s.statistics.LostBattles));
+        Assert.False(s.lastBattleWon);
+        Assert.Equal(missions - 1, s.missions.Count);
+        Assert.Contains(s.placeProgress, p => p.Progress < rep[p.place] - 3); // the mission's island, more than the others
+        g.Do("click Canvas/Lose/Continue", "wait 2");
+        Assert.Equal("King", Assert.Single(Game.Save.units).UnitPrefab.name);
+        Assert.Contains("GUI/Gold", g.Do("show GUI"));
+
+        using var g2 = new Game("MainMenu");
+        g2.Do(Campaign("unit_1"));
+        g2.Do("click Windows/AttackWindow/AttackButton", "wait 3", "click Map/Tile_0_0", "wait 1", "key Escape", "click Canvas/ExitMenu/Surrender", "wait 1");
+        Assert.Contains("Canvas/Title: \"Gameover\"", g2.Do("show Canvas"));
+    }
+
+    [Fact]
+    public void ReloadRestartsAQuickBattleAndItsEndReturnsToQuickBattle()
+    {
+        using var g = new Game("Combat");
+        g.Do("frames 3");
+        g.Do(Deploy);
+        g.Do("click Canvas/Actions/Menu", "click Canvas/ExitMenu/Reload", "wait 1");
+        Assert.Contains("Canvas/Deploy/Left: \"4\"", g.Do("show Canvas/Deploy"));
+        Assert.Equal(4, Units("enemy").Length);
+        Assert.Empty(Units("player"));
+        g.Do(Deploy);
+        g.Do("click Canvas/ConsoleButton", "type Canvas/Console/Input lost_battle", "wait 2", "click Canvas/Lose/Continue", "wait 1");
+        string tree = g.Do("tree", "show Canvas/Title");
+        Assert.DoesNotContain("Map", tree);
+        Assert.Contains("Canvas/Title: \"QuickBattle\"", tree);
+    }
+
+    [Fact]
+    public void PanelsShowTheHoveredUnitTheSelectedUnitsEffectsAndAbilitiesAndOnePerUnit()
+    {
+        using var g = new Game("Combat");
+        g.Do("frames 3");
+        g.Do(Deploy);
+        Assert.Equal(4, g.Do("tree Canvas/HUD/UnitList/Units").Split('\n').Count(l => l.EndsWith("/Select")));
+        UnitControl enemy = Units("enemy")[0];
+        string hover = g.Do("hover " + Mesh(enemy), "frames 1", "show Canvas/HoverInfo");
+        Assert.Contains("Canvas/HoverInfo/Panel/Name: \"" + enemy.name + "\"", hover);
+        Assert.Contains("Canvas/HoverInfo/Panel/Attack: \"" + enemy.AttackHit + "\"", hover);
+        Assert.Contains("Canvas/HoverInfo/Panel/Defense: \"" + enemy.Defense + "%\"", hover);
+        Assert.DoesNotContain("Panel", g.Do("leave " + Mesh(enemy), "frames 1", "show Canvas/HoverInfo"));
+
+        int x = Enumerable.Range(0, 4).Last(i => Tile(i, 0).unit.abilities.Count > 0); // panels in deploy order
+        UnitControl third = Tile(x, 0).unit;
+        g.Do("click Canvas/HUD/UnitList/Units/UnitPanel(Clone)#" + (x + 1) + "/Select", "frames 1");
+        Assert.Same(third, UnitManager.getInstance().getSelectedUnit());
+        Assert.Contains("Canvas/Selected/Panel/Name: \"" + third.name + "\"", g.Do("show Canvas/Selected"));
+        string abilities = g.Do("show Canvas/Abilities");
+        Assert.All(third.abilities, a => Assert.Contains("Canvas/Abilities/" + a.GetID(), abilities));
+        Assert.Contains("tooltip", g.Do("hover Canvas/Abilities/" + third.abilities[0].GetID(), "frames 1", "show Canvas"));
     }
 }

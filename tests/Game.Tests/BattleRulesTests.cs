@@ -18,9 +18,10 @@ public class BattleRulesTests
         var g = new Game("MainMenu");
         UnityEngine.Random.InitState(7);
         var prefabs = new UnitPrefabs(null);
-        List<Unit> Make(int n) => Enumerable.Range(0, n).Select(_ =>
+        List<Unit> Make(int n) => Enumerable.Range(0, n).Select(i =>
         {
             Unit u = prefabs.MakeDefault(Unit.Type.Soldier);
+            u.UnitPrefab.name = "U" + i;
             u.UnitPrefab.health = u.UnitState.health = health;
             u.UnitPrefab.points = points;
             return u;
@@ -216,9 +217,12 @@ public class BattleRulesTests
         List<UnitControl> es = Um.FindUnits(E, false);
         es[0].Teleport(T(4, 1));
         es[1].Teleport(T(0, 9));
+        es[0].Points = es[1].Points = 0;
+        T(9, 5).BlockedTime = 2;
         g.Do("click Canvas/NextTurn");
         Assert.Equal(E, Gm.playerTurn);
-        Assert.Equal(2, es[1].Points);
+        Assert.Equal(4, es[0].Points + es[1].Points);
+        Assert.Equal(1, T(9, 5).BlockedTime);
         bool early = false;
         for (int i = 0; i < 3000 && Gm.playerTurn == E; i++)
         {
@@ -231,7 +235,11 @@ public class BattleRulesTests
         Assert.True(p.Health < 30);
         Assert.Equal(13 - 2, Math.Abs(es[1].tile.x - 4) + es[1].tile.y);
         Assert.Equal(p.MaxPoints, p.Points);
+        Assert.Equal(0, T(9, 5).BlockedTime);
         Assert.Same(p, Um.getSelectedUnit());
+        // Each run waits for its units afresh.
+        g.Do("wait 1", "click Canvas/NextTurn");
+        Assert.Equal(E, Gm.playerTurn);
     }
 
     [Fact]
@@ -241,6 +249,10 @@ public class BattleRulesTests
         UnitControl e = Um.FindUnits(E, false)[0];
         int far = e.tile.x + 9 - e.tile.y;
         g.Do("click Map/Tile_0_9");
+        // The unit panel selects it, but a unit with points still may not move on the enemy's turn.
+        g.Do("click Canvas/HUD/UnitList/Units/UnitPanel(Clone)/Select", "click Map/Tile_0_8");
+        Assert.Same(T(0, 9).unit, Um.getSelectedUnit());
+        Assert.Null(T(0, 8).unit);
         // The AI starts 1 s after the last deploy; until then the turn stays the enemy's.
         g.Do("frames 10");
         Assert.Equal(E, Gm.playerTurn);

@@ -157,17 +157,17 @@ public class BuildingTests
     {
         using var g = Camp();
         string rows = g.Do("click Island/Castle", "show Windows/UpgradeWindow/Skills");
-        Assert.Contains("SoilderHardHitAbility/AddButton: [button disabled]", rows);
+        Assert.Contains("BandageAbility/AddButton: [button disabled]", rows);
         Assert.Contains("WaitAbility/NotDiscovered", rows);
 
         Cheat(g, "add_skill_points");
-        g.Do("click Windows/UpgradeWindow/CloseButton", "click Island/Castle", "click Windows/UpgradeWindow/Skills/SoilderHardHitAbility/AddButton");
+        g.Do("click Windows/UpgradeWindow/CloseButton", "click Island/Castle", "click Windows/UpgradeWindow/Skills/BandageAbility/AddButton");
         Unit king = Game.Save.units.Find(u => u.UnitPrefab.skillPoints == 99);
-        Assert.Contains("SoilderHardHitAbility", king.UnitPrefab.abilities);
+        Assert.Contains("BandageAbility", king.UnitPrefab.abilities);
         Assert.Equal(99, king.UnitPrefab.skillPoints);
         rows = g.Do("show Windows/UpgradeWindow");
         Assert.Contains("SkillPoints: \"99\"", rows);
-        Assert.Contains("SoilderHardHitAbility/Added/Text: \"Learned\"", rows);
+        Assert.Contains("BandageAbility/Added/Text: \"Learned\"", rows);
         Assert.Contains("UpdageHealthAbility/AddButton: [button disabled]", rows);
         g.Do("press Windows/UpgradeWindow/Skills/UpdageHealthAbility Add");
         Assert.Equal(99, king.UnitPrefab.skillPoints);

@@ -118,23 +118,20 @@ public class CampaignTests
     [Fact]
     public void NotificationsShowTheNewestAndOkShowsTheNext()
     {
-        var g = new Game("MainMenu");
-        using (g)
-        {
-            g.Do("click Canvas/Menu/NewGame", "click Canvas/NewGame/Start", "load Campain");
-            Assert.Contains("Welcome", g.Do("show Notification"));
-            // Opening a window adds its tutorial on top at once.
-            Assert.Contains("Pick a mission", g.Do("click GUI/MissionsButton", "show Notification"));
-            Assert.Contains("Welcome", g.Do("click Notification/OKButton", "show Notification"));
-            Assert.Contains("no active object", g.Do("click Notification/OKButton", "show Notification"));
-            Assert.Empty(Game.Save.notifications);
-            // Income only pops up as small gold and is gone at once.
-            Game.Save.deal = new Deal { TTL = 5 };
-            string screen = g.Do("click Windows/MissionsWindow/CloseButton", "click GUI/SkipTurnButton", "click Notification/OKButton", "show");
-            Assert.Contains("Income", screen);
-            Assert.DoesNotContain(Game.Save.notifications, n => n.type == Notification.Type.GoldSmall);
-            Assert.DoesNotContain("Income", g.Do("wait 3", "show OnTop"));
-        }
+        using var g = new Game("MainMenu");
+        g.Do("click Canvas/Menu/NewGame", "click Canvas/NewGame/Start", "load Campain");
+        Assert.Contains("Welcome", g.Do("show Notification"));
+        // Opening a window adds its tutorial on top at once.
+        Assert.Contains("Pick a mission", g.Do("click GUI/MissionsButton", "show Notification"));
+        Assert.Contains("Welcome", g.Do("click Notification/OKButton", "show Notification"));
+        Assert.Contains("no active object", g.Do("click Notification/OKButton", "show Notification"));
+        Assert.Empty(Game.Save.notifications);
+        // Income only pops up as small gold and is gone at once.
+        Game.Save.deal = new Deal { TTL = 5 };
+        string screen = g.Do("click Windows/MissionsWindow/CloseButton", "click GUI/SkipTurnButton", "click Notification/OKButton", "show");
+        Assert.Contains("Income", screen);
+        Assert.DoesNotContain(Game.Save.notifications, n => n.type == Notification.Type.GoldSmall);
+        Assert.DoesNotContain("Income", g.Do("wait 3", "show OnTop"));
     }
 
     [Fact]

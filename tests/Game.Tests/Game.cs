@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>A fresh game for one test: its own data folder, the engine reset, Play's scenes registered and a scene loaded; commands go through Play's Shell.</summary>
+/// <summary>A fresh game for one test: its own data folder, the engine reset and seeded, Play's scenes registered and a scene loaded; commands go through Play's Shell.</summary>
 public class Game : IDisposable
 {
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -17,6 +17,7 @@ public class Game : IDisposable
         Directory.CreateDirectory(Dir);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Dir);
         Host.Reset();
+        UnityEngine.Random.InitState(1);
         SaveManager.ResetInstance();
         UnitManager.ResetInstance();
         BattleRunner.Battles.Clear();

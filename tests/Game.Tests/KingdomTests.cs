@@ -103,8 +103,10 @@ public class KingdomTests
         Assert.Contains("no active object", g.Do("show Notification"));
         Assert.DoesNotContain(Game.Save.tutorialSteps, s => s.id == "show_window_RecrutWindow");
 
-        g.Do("click Windows/RecrutWindow/CloseButton", "click Canvas/Options/Tutorial", "click GUI/MenuButton", "click Exit/SaveExitButton", "frames 2",
-            "click Canvas/Menu/LoadGame", "click Canvas/Saves/List/game-2/Load", "frames 3");
+        string list = g.Do("click Windows/RecrutWindow/CloseButton", "click Canvas/Options/Tutorial", "click GUI/MenuButton", "click Exit/SaveExitButton", "frames 2",
+            "click Canvas/Menu/LoadGame", "tree Canvas/Saves/List");
+        g.Do("click " + Regex.Match(list, @"Canvas/Saves/List/[^/\n]+/Load").Value, "frames 3");
+        Assert.Equal(Mission.Place.Home, Game.Save.place);
         Assert.Contains("no active object", g.Do("show Notification"));
         Assert.Contains("no active object", g.Do("click Island/Inn", "show Notification"));
         Assert.Contains("Recruit new units here.", g.Do("click Windows/TraderWindow/CloseButton", "click Island/Village", "show Notification"));
@@ -118,7 +120,7 @@ public class KingdomTests
         other.UnitState.health = 0;
         g.Do("click GUI/SkipTurnButton");
         Assert.DoesNotContain(other, Game.Save.units);
-        Assert.Contains("Gold", g.Do("show GUI/Gold"));
+        Assert.Contains("GUI/Gold:", g.Do("show GUI/Gold"));
         Game.Save.units.Find(u => u.Important).UnitState.health = 0;
         g.Do("click GUI/SkipTurnButton", "frames 2");
         Assert.Contains("Gameover", Scene(g));
@@ -130,7 +132,7 @@ public class KingdomTests
         using var g = BuildingTests.Camp();
         for (int i = 0; i < 4; i++) Cheat(g, "apf");
         Assert.Single(Game.Save.placeProgress, p => p.faction != Faction.Type.Player);
-        Assert.Contains("Gold", g.Do("show GUI/Gold"));
+        Assert.Contains("GUI/Gold:", g.Do("show GUI/Gold"));
         Cheat(g, "apf");
         g.Do("frames 2");
         Assert.Contains("Gameover", Scene(g));

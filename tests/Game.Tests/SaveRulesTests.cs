@@ -156,17 +156,17 @@ public class SaveRulesTests
         Mission lasting = AddMission(Mission.Type.Regural, Mission.Place.Snow, 3);
         Mission conquest = AddMission(Mission.Type.Conquest, Mission.Place.Water, 0);
         s.Event = new CampainEvent(CampainEvent.Type.TileDestroy, "raid", 2);
-        s.deal = new Deal { TTL = 1 };
+        Deal deal = s.deal = new Deal { TTL = 1 };
         CampainTileData tile = s.Tiles[0];
         tile.block = 2;
         P(Mission.Place.Desert).faction = Faction.Type.Player;
-        int turns = s.Turns, next = s.TurnToNextEvent, gold = s.Gold, notes = s.notifications.Count;
+        int turns = s.Turns, next = s.TurnToNextEvent, gold = s.Gold;
 
         M.Turn();
         Assert.Equal(turns + 1, s.Turns);
         Assert.Equal(next - 1, s.TurnToNextEvent);
         Assert.Equal(1, s.Event.countdown);
-        Assert.False(M.HasDeal());
+        Assert.NotSame(deal, s.deal);
         Assert.DoesNotContain(expiring, s.missions);
         Assert.Equal(2, lasting.TTL);
         Assert.Contains(conquest, s.missions);
@@ -176,7 +176,7 @@ public class SaveRulesTests
         Assert.Contains(s.notifications, x => x.type == Notification.Type.GoldSmall);
         Assert.Equal(1, P(Mission.Place.Desert).TimeInFaction);
         Assert.Equal(0, P(Mission.Place.Plains).TimeInFaction);
-        Assert.All(s.placeProgress, x => Assert.InRange(x.Units, 2, 8));
+        Assert.All(s.placeProgress, x => { Assert.InRange(x.Units, 2, 8); Assert.InRange(x.Gold, 50, 502); });
 
         M.Turn();
         Assert.Equal(0, s.Event.countdown);
@@ -230,7 +230,6 @@ public class SaveRulesTests
         Assert.False(M.CanBuyBossMission());
         M.RemoveEvent();
         Assert.True(M.CanBuyBossMission());
-        P(Mission.Place.Snow).faction = Faction.Type.Enemy;
     }
 
     [Fact]
