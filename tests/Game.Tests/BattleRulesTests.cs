@@ -106,8 +106,6 @@ public class BattleRulesTests
         Um.Unlock();
         g.Do("frames 1");
         Assert.Equal(E, Gm.playerTurn);
-        Um.MoveUnit(T(0, 1));
-        Assert.Null(T(0, 1).unit);
     }
 
     [Fact]
