@@ -173,7 +173,7 @@ public class BattleFlowTests
     }
 
     [Fact]
-    public void ReloadRestartsAQuickBattleAndItsEndReturnsToQuickBattle()
+    public void ReloadRestartsTheSameBattleAndItsEndReturnsToItsScene()
     {
         using var g = new Game("Combat");
         g.Do("frames 3");
@@ -187,6 +187,36 @@ public class BattleFlowTests
         string tree = g.Do("tree", "show Canvas/Title");
         Assert.DoesNotContain("Map", tree);
         Assert.Contains("Canvas/Title: \"QuickBattle\"", tree);
+
+        // A campaign battle reloads as itself: its deploy, its enemies, its mission; its end returns to Campain.
+        using var g2 = new Game("MainMenu");
+        g2.Do(Campaign("unit_2"));
+        g2.Do("click Windows/AttackWindow/AttackButton", "wait 3", "click Map/Tile_0_0", "wait 1");
+        string enemies = string.Join(",", Units("enemy").Select(u => u.name + u.MaxHealth).OrderBy(n => n));
+        int missions = Game.Save.missions.Count;
+        g2.Do("key Escape", "click Canvas/ExitMenu/Reload", "wait 1");
+        Assert.Contains("Canvas/Deploy/Left: \"1\"", g2.Do("show Canvas/Deploy"));
+        Assert.Equal(enemies, string.Join(",", Units("enemy").Select(u => u.name + u.MaxHealth).OrderBy(n => n)));
+        g2.Do("click Map/Tile_0_0", "wait 1", "click Canvas/ConsoleButton", "type Canvas/Console/Input win_battle", "wait 1", "click Canvas/Win/Continue", "wait 2");
+        Assert.Equal(missions - 1, Game.Save.missions.Count);
+        Assert.Contains("GUI/Gold", g2.Do("show GUI"));
+    }
+
+    [Fact]
+    public void EnemyAiCastsAFireballOnClusteredUnits()
+    {
+        using var g = new Game("MainMenu");
+        var up = new UnitPrefabs(null);
+        var players = Enumerable.Range(0, 4).Select(i => up.MakeUnit(Unit.Type.Soldier, 100)).ToList();
+        BattleRunner.AddBattle(new Battle(new Party(players), new Party(new System.Collections.Generic.List<Unit> { up.MakeEnemy(Unit.Type.Mage, Unit.EnemyType.None) })));
+        g.Do("load Combat", "frames 3");
+        g.Do(Deploy);
+        UnitControl mage = Units("enemy")[0];
+        mage.Teleport(Tile(2, 6)); // far from a hit, within the fireball's range
+        g.Do("key Space");
+        WaitPlayerTurn(g);
+        Assert.True(mage.abilities.Find(a => a.GetID() == "FireballAbility").GetCooldown(mage) > 0);
+        Assert.True(Units("player").Count(u => u.Health < u.MaxHealth) >= 3); // one blast, several hurt
     }
 
     [Fact]
