@@ -35,7 +35,6 @@ public class AttackWindow : CampainWindow
         // A fresh list each time, since HideWindows clears the registered one.
         selected = new List<CampainUnit>();
         CampainMaster.Instance.RegisterBattleUnits(selected);
-        CampainMaster.Instance.ShowUnitList();
 
         title.text = mission.title;
         description.text = Parse(mission.description);
@@ -61,15 +60,7 @@ public class AttackWindow : CampainWindow
 
     private void RefreshUnits()
     {
-        for (int i = 0; i < unitsParent.childCount; i++)
-        {
-            GameObject old = unitsParent.GetChild(i).gameObject;
-            if (old != unitPrefab)
-            {
-                old.SetActive(false);
-                Destroy(old);
-            }
-        }
+        Inventory.Clear(unitsParent, unitPrefab);
         foreach (CampainUnit campainUnit in selected)
         {
             GameObject obj = Instantiate(unitPrefab, unitsParent);

@@ -9,11 +9,8 @@ public class CampaiUnitWindow : CampainWindow
     public Text unitName;
     public UnitEditor unitEditor;
 
-    protected CampainUnit campainUnit;
-
     public virtual void InitUnit(CampainUnit campainUnit)
     {
-        this.campainUnit = campainUnit;
         unitName.text = campainUnit.unit.UnitPrefab.name;
         // The editor works on the unit's own look, so its changes are kept in the save.
         unitEditor.unitLook = campainUnit.unit.UnitPrefab.unitLook;

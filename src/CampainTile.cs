@@ -56,8 +56,7 @@ public class CampainTile : MonoBehaviour, IPointerClickHandler
         {
             tileData.tileID = CampainMaster.Instance.EmptyTiles[Random.Range(0, CampainMaster.Instance.EmptyTiles.Count)];
         }
-        Building building = Database.Instance.Buildings.Find(b => b.type == type);
-        tileData.SetBuilding(building ?? new Building { id = type.ToString(), name = type.ToString(), type = type });
+        tileData.SetBuilding(SaveManager.GetBuilding(type));
         save.Tiles.Add(tileData);
         return tileData;
     }

@@ -12,7 +12,6 @@ public class ConvertUnitEffect : Effect
         this.party = party;
         this.turns = turns;
         ResetCooldown();
-        additionalStrings.Add("_party", party);
         additionalStrings.Add("_turn", turns.ToString());
     }
 

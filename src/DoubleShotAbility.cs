@@ -2,7 +2,7 @@
 /// Ranged units that do not shoot twice already: two shots per attack for the rest of the turn. The AI
 /// scores it 5 while an enemy is within attack range.
 /// </summary>
-public class DoubleShotAbility : Ability
+public class DoubleShotAbility : DoubleHitAbility
 {
     protected override void OnCastAction(UnitControl unit)
     {
@@ -12,19 +12,5 @@ public class DoubleShotAbility : Ability
     public override bool CanCast(UnitControl unitControl)
     {
         return unitControl.RangeAttack > 1 && !unitControl.hasActiveEffect("DoubleShotEffect");
-    }
-
-    protected override int AI(UnitControl caster)
-    {
-        if (caster.RangeToNearestEnemy() > caster.RangeAttack)
-        {
-            return -1;
-        }
-        return 5;
-    }
-
-    public override string GetVisualEffect()
-    {
-        return "top_2";
     }
 }

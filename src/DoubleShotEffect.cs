@@ -2,7 +2,7 @@
 /// Two shots per attack. Permanent by default (a unit's own trait); DoubleShotAbility grants it for
 /// one turn.
 /// </summary>
-public class DoubleShotEffect : Effect
+public class DoubleShotEffect : DoubleHitEffect
 {
     private readonly int turns;
 
@@ -15,10 +15,5 @@ public class DoubleShotEffect : Effect
     protected override int BaseCooldown()
     {
         return turns;
-    }
-
-    internal override int getBonus(UnitControl unit, string field)
-    {
-        return field == UnitControl.ATTACKS_PER_HIT ? 1 : 0;
     }
 }

@@ -15,7 +15,6 @@ public class FinalRushAbility : Ability
         this.abilityCooldown = abilityCooldown;
         additionalStrings.Add("_points", points.ToString());
         additionalStrings.Add("_threshold", threshold.ToString());
-        additionalStrings.Add("_abilityCooldown", abilityCooldown.ToString());
     }
 
     public override bool CanCast(UnitControl unitControl)
@@ -40,11 +39,6 @@ public class FinalRushAbility : Ability
             return -1;
         }
         return 6;
-    }
-
-    public override string GetVisualEffect()
-    {
-        return "top_3";
     }
 
     internal override int BaseCooldown()

@@ -22,11 +22,6 @@ public class FireballAbility : Ability
         return true;
     }
 
-    internal override string GetTargetingText()
-    {
-        return "Select tile to cast a fireball";
-    }
-
     public override bool CanTarget(UnitControl unit, UnitControl target)
     {
         return false;

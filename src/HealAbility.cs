@@ -18,11 +18,6 @@ public class HealAbility : Ability
         return true;
     }
 
-    internal override string GetTargetingText()
-    {
-        return "Select unit to heal";
-    }
-
     public override bool CanTarget(UnitControl unit, UnitControl target)
     {
         return unit.party == target.party && unit.InRange(target, GetRange());

@@ -9,11 +9,6 @@ public class InstantKillAbility : Ability
         return true;
     }
 
-    internal override string GetTargetingText()
-    {
-        return "Select enemy to kill";
-    }
-
     public override bool CanTarget(UnitControl unit, UnitControl target)
     {
         return unit.party != target.party && unit.InRange(target, GetRange());

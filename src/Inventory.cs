@@ -17,23 +17,30 @@ public class Inventory : MonoBehaviour, IItemReciever
     /// </summary>
     public void SetItems(List<ItemJar> items)
     {
-        for (int i = 0; i < itemsParent.childCount; i++)
-        {
-            GameObject old = itemsParent.GetChild(i).gameObject;
-            if (old != itemPrefab)
-            {
-                // Hidden at once, since Destroy only happens at the end of the frame.
-                old.SetActive(false);
-                Destroy(old);
-            }
-        }
-
+        Clear(itemsParent, itemPrefab);
         foreach (ItemJar jar in items)
         {
             GameObject obj = Instantiate(itemPrefab, itemsParent);
             obj.name = jar.id;
             obj.SetActive(true);
             obj.GetComponent<ItemControl>().Init(jar, this);
+        }
+    }
+
+    /// <summary>
+    /// Removes the children of parent except the prefab kept there.
+    /// </summary>
+    internal static void Clear(Transform parent, GameObject prefab)
+    {
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            GameObject old = parent.GetChild(i).gameObject;
+            if (old != prefab)
+            {
+                // Hidden at once, since Destroy only happens at the end of the frame.
+                old.SetActive(false);
+                Destroy(old);
+            }
         }
     }
 

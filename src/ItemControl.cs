@@ -14,12 +14,10 @@ public class ItemControl : MonoBehaviour, IPointerClickHandler, IPointerEnterHan
     public TooltipParser tooltip;
 
     public Item ItemFromDB;
-    public ItemJar jar;
     private IItemReciever reciever;
 
     public void Init(ItemJar jar, IItemReciever reciever)
     {
-        this.jar = jar;
         this.reciever = reciever;
         ItemFromDB = Database.Instance.items.Find(x => x.id == jar.id);
         icon.sprite = ItemFromDB.icon;

@@ -23,11 +23,6 @@ public class MassHitLineAbility : Ability
         return true;
     }
 
-    internal override string GetTargetingText()
-    {
-        return "Select direction of the strike";
-    }
-
     public override float GetRange()
     {
         return range;

@@ -37,15 +37,7 @@ public class MissionControl : MonoParser
     /// </summary>
     internal static void ShowEnemies(Mission mission, GameObject enemyPrefab, Transform enemiesParent)
     {
-        for (int i = 0; i < enemiesParent.childCount; i++)
-        {
-            GameObject old = enemiesParent.GetChild(i).gameObject;
-            if (old != enemyPrefab)
-            {
-                old.SetActive(false);
-                Destroy(old);
-            }
-        }
+        Inventory.Clear(enemiesParent, enemyPrefab);
         foreach (Unit enemy in mission.enemies)
         {
             GameObject icon = Instantiate(enemyPrefab, enemiesParent);

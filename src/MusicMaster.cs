@@ -64,7 +64,7 @@ public class MusicMaster : MonoBehaviour
     private static AudioClip Pick(List<ClipSet> sets, string name)
     {
         ClipSet set = sets.Find(x => x.name == name);
-        if (set == null || set.clips == null || set.clips.Count == 0)
+        if (set == null)
         {
             return null;
         }

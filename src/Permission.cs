@@ -20,10 +20,6 @@ public class Permission
     public int sort;
     public bool Generatable;
 
-    public Permission()
-    {
-    }
-
     public Permission(string id)
     {
         this.id = id;

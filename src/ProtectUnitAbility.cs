@@ -18,11 +18,6 @@ public class ProtectUnitAbility : Ability
         return true;
     }
 
-    internal override string GetTargetingText()
-    {
-        return "Select unit to protect";
-    }
-
     public override bool CanTarget(UnitControl unit, UnitControl target)
     {
         return unit.party == target.party && unit != target && unit.InRange(target, GetRange());

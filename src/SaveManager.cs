@@ -346,7 +346,7 @@ public class SaveManager
     /// <summary>
     /// The Database building of that type, or a bare one when no Database is loaded.
     /// </summary>
-    private static Building GetBuilding(Building.Type type)
+    internal static Building GetBuilding(Building.Type type)
     {
         Building building = Database.HasInstance() ? Database.Instance.Buildings.Find(x => x.type == type) : null;
         return building ?? new Building { id = type.ToString(), name = type.ToString(), type = type };

@@ -20,9 +20,4 @@ public class SprintAbility : Ability
     {
         return "bottom_1";
     }
-
-    protected override int AI(UnitControl caster)
-    {
-        return -1;
-    }
 }

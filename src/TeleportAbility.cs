@@ -17,11 +17,6 @@ public class TeleportAbility : Ability
         return true;
     }
 
-    internal override string GetTargetingText()
-    {
-        return "Select tile to teleport to";
-    }
-
     public override float GetRange()
     {
         return range;
@@ -57,10 +52,5 @@ public class TeleportAbility : Ability
             return threat * 3;
         }
         return -1;
-    }
-
-    public override string GetVisualEffect()
-    {
-        return "top_3";
     }
 }

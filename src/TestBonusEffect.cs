@@ -3,11 +3,6 @@
 /// </summary>
 public class TestBonusEffect : Effect
 {
-    public TestBonusEffect()
-    {
-        additionalStrings.Add("_amount", "1");
-    }
-
     protected override int BaseCooldown()
     {
         return -1;

@@ -39,9 +39,4 @@ public class TileBlockAbility : Ability
     {
         return "bottom_1";
     }
-
-    protected override int AI(UnitControl caster)
-    {
-        return -1;
-    }
 }

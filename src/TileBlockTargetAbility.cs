@@ -22,11 +22,6 @@ public class TileBlockTargetAbility : Ability
         return true;
     }
 
-    internal override string GetTargetingText()
-    {
-        return "Select tile to block";
-    }
-
     public override bool CanTarget(UnitControl unit, UnitControl target)
     {
         return false;
@@ -58,10 +53,5 @@ public class TileBlockTargetAbility : Ability
     public override string GetVisualEffect()
     {
         return "bottom_1";
-    }
-
-    protected override int AI(UnitControl caster, TileControl target)
-    {
-        return -1;
     }
 }

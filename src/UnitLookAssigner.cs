@@ -11,14 +11,12 @@ using UnityEngine;
 public class UnitLookAssigner : MonoBehaviour
 {
     public List<SpriteRenderer> parts;
-    public UnitLook look;
 
     /// <summary>
     /// With no database (in battle) the sprites come from the GameMaster's database.
     /// </summary>
     public void AssignLook(UnitLook look, UnitLookDatabase db)
     {
-        this.look = look;
         Character character = GetComponent<Character>();
         if (character != null)
         {

@@ -18,16 +18,7 @@ public class UnitsSelector : MonoBehaviour
     public void Init(List<Unit> units)
     {
         this.units = units;
-        for (int i = 0; i < entriesParent.childCount; i++)
-        {
-            GameObject old = entriesParent.GetChild(i).gameObject;
-            if (old != entryPrefab)
-            {
-                old.SetActive(false);
-                Destroy(old);
-            }
-        }
-
+        Inventory.Clear(entriesParent, entryPrefab);
         for (int i = 0; i < units.Count; i++)
         {
             GameObject entry = Instantiate(entryPrefab, entriesParent);

@@ -28,22 +28,9 @@ public class UpgradeWindow : CampainTileWindow, IUnitSelectorCaller
             Unit.Type type = (Unit.Type)campainTile.tileData.GetInt("type");
             units = units.FindAll(x => x.type == type);
         }
-        ClearRows();
+        Inventory.Clear(abilityParent, abilityPrefab);
         skillPoints.text = "";
         unitsSelector.Init(units);
-    }
-
-    private void ClearRows()
-    {
-        for (int i = 0; i < abilityParent.childCount; i++)
-        {
-            GameObject old = abilityParent.GetChild(i).gameObject;
-            if (old != abilityPrefab)
-            {
-                old.SetActive(false);
-                Destroy(old);
-            }
-        }
     }
 
     /// <summary>
@@ -54,7 +41,7 @@ public class UpgradeWindow : CampainTileWindow, IUnitSelectorCaller
     {
         CampainMaster.Instance.SetSelectedUnit(selected);
         skillPoints.text = selected.UnitPrefab.skillPoints.ToString();
-        ClearRows();
+        Inventory.Clear(abilityParent, abilityPrefab);
         Save save = SaveManager.Instance.GetSave();
         foreach (Skill skill in Database.Instance.Skills)
         {

@@ -129,7 +129,9 @@ public static class CampainScene
         editor.unitLookDatabase = looks;
         Kit.Slider("ArmorSet", uw, 69, v => { editor.SetArmorSet((int)v); editor.SetLook(); }).wholeNumbers = true;
         Kit.Slider("Weapon", uw, 69, v => { editor.SetWeapon((int)v); editor.Render(); }).wholeNumbers = true;
-        Kit.Slider("Helmet", uw, 69, v => { editor.SetHelmet((int)v); editor.Render(); }).wholeNumbers = true;
+        Slider helmet = Kit.Slider("Helmet", uw, 69, v => { editor.SetHelmet((int)v); editor.Render(); });
+        helmet.wholeNumbers = true;
+        helmet.minValue = -1;
         Kit.Button("RandomButton", uw, () => editor.Random(), "Random");
 
         NotificationControl notification = Kit.Add<NotificationControl>(Kit.Obj("Notification", null, false));

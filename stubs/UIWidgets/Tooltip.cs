@@ -6,16 +6,9 @@ namespace Unitycoding.UIWidgets
     public class Tooltip : MonoBehaviour
     {
         public string text;
-        public Sprite icon;
-        public float width;
-        public bool showBackground;
         public bool isVisible;
 
-        public void Show(string text, Sprite icon, float width, bool showBackground)
-        {
-            this.text = text; this.icon = icon; this.width = width; this.showBackground = showBackground;
-            isVisible = true;
-        }
+        public void Show(string text, Sprite icon, float width, bool showBackground) { this.text = text; isVisible = true; }
 
         public void Close() { isVisible = false; }
     }

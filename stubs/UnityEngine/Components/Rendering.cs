@@ -1,25 +1,13 @@
 // Stand-in for Unity's rendering assets and renderers: plain data, nothing is drawn.
 namespace UnityEngine
 {
-    public enum RenderTextureFormat { ARGB32, Default }
+    public enum RenderTextureFormat { ARGB32 }
 
-    public class Texture : Object
+    public class RenderTexture : Object
     {
-        public int width, height;
-    }
-
-    public class RenderTexture : Texture
-    {
-        public int depth;
-        public RenderTextureFormat format;
-        public bool created;
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
-        {
-            this.width = width; this.height = height; this.depth = depth; this.format = format;
-        }
-        public bool Create() { created = true; return true; }
-        public void Release() { created = false; }
+        public RenderTexture(int width, int height, int depth) { }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { }
+        public bool Create() { return true; }
     }
 
     public class Sprite : Object { }
@@ -42,7 +30,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public int sortingOrder;
         Material _material;
         // Each renderer gets its own copy on first access (also after Instantiate), as Unity's Renderer.material does.
         public Material material
@@ -50,10 +37,9 @@ namespace UnityEngine
             get
             {
                 if (_material == null || _material.owner != this)
-                    _material = new Material { name = _material == null ? "" : _material.name, color = _material == null ? Color.white : _material.color, owner = this };
+                    _material = new Material { color = _material == null ? Color.white : _material.color, owner = this };
                 return _material;
             }
-            set { _material = value; if (value != null) value.owner = this; }
         }
     }
 
@@ -61,7 +47,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class MeshRenderer : Renderer { }

@@ -14,10 +14,8 @@ namespace UnityEngine
         static readonly Assembly Stubs = typeof(Object).Assembly;
         const BindingFlags Fields = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        internal static T Instantiate<T>(T original, Transform parent) where T : Object
+        internal static GameObject Instantiate(GameObject g, Transform parent)
         {
-            GameObject g = original as GameObject ?? (original as Component)?.go;
-            if (g == null) return (T)original.CloneShallow();
             var map = new Dictionary<Object, Object>();
             GameObject root = Build(g, map);
             root.name = g.name + "(Clone)";
@@ -26,19 +24,20 @@ namespace UnityEngine
             foreach (var kv in map)
                 if (kv.Key is Component c && !(c is Transform)) CopyLevels(c, kv.Value, c.GetType(), map, 0);
             Engine.Wake(root);
-            return (T)map[original];
+            return root;
         }
 
         static GameObject Build(GameObject src, Dictionary<Object, Object> map)
         {
-            var dst = new GameObject(src.name, src.tr is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
+            var dst = new GameObject(src.name);
+            if (src.tr is RectTransform) dst.AddComponent<RectTransform>();
             dst.tag = src.tag;
             dst.active = src.active;
             map[src] = dst;
             map[src.tr] = dst.tr;
             dst.tr.localPosition = src.tr.localPosition;
             dst.tr.localScale = src.tr.localScale;
-            dst.tr.localEulerAngles = src.tr.localEulerAngles;
+            dst.tr.eulerAngles = src.tr.eulerAngles;
             foreach (var c in src.components)
                 if (!(c is Transform)) map[c] = dst.AddRaw(c.GetType(), false);
             foreach (var ch in src.tr.children)
@@ -70,8 +69,8 @@ namespace UnityEngine
         }
 
         static bool Plain(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal);
-        static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-        static bool SerializableClass(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType
+        internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        internal static bool SerializableClass(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType
             && !typeof(Delegate).IsAssignableFrom(t) && !t.Assembly.GetName().Name.StartsWith("System");
         static bool Element(Type t) => typeof(Object).IsAssignableFrom(t) || Plain(t) || SerializableClass(t);
 

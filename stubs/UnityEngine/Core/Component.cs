@@ -9,20 +9,15 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject => go;
         public Transform transform => go.tr;
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
+        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
     {
         internal bool en = true;
         public bool enabled { get => en; set => en = value; }
-        public bool isActiveAndEnabled => en && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -37,10 +32,9 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Vector3 localEulerAngles { get; set; }
+        public Vector3 eulerAngles { get; set; }
         internal Transform() { }
 
-        public Vector3 eulerAngles { get => localEulerAngles; set => localEulerAngles = value; }
         public Vector3 lossyScale => par == null ? localScale : Vector3.Scale(par.lossyScale, localScale);
         public Vector3 position
         {
@@ -55,7 +49,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get => par; set => SetParent(value, true); }
-        public Transform root => par == null ? this : par.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
@@ -71,22 +64,16 @@ namespace UnityEngine
             Engine.ActivityChanged(go, was);
         }
 
-        public Transform Find(string path)
+        // A direct child by name (the scripts pass no paths).
+        public Transform Find(string name)
         {
-            Transform t = this;
-            foreach (var part in path.Split('/'))
-            {
-                Transform next = null;
-                foreach (var c in t.children) if (c.go.name == part) { next = c; break; }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
+            foreach (var c in children) if (c.go.name == name) return c;
+            return null;
         }
 
         internal void ReplaceWith(Transform n)
         {
-            n.go = go; n.par = par; n.localPosition = localPosition; n.localScale = localScale; n.localEulerAngles = localEulerAngles;
+            n.go = go; n.par = par; n.localPosition = localPosition; n.localScale = localScale; n.eulerAngles = eulerAngles;
             n.children.AddRange(children);
             foreach (var c in children) c.par = n;
             if (par != null) par.children[par.children.IndexOf(this)] = n;

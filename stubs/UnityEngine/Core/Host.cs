@@ -34,10 +34,10 @@ namespace UnityEngine
         public static void RunSeconds(float seconds) => RunFrames((int)Math.Ceiling(seconds / Engine.Dt - 1e-4));
         public static void Reset() => Engine.Reset();
         public static List<GameObject> Roots() => Engine.objects.FindAll(g => !g.destroyed && g.tr.par == null);
-        public static void Message(GameObject go, string method, params object[] args)
+        public static void Message(GameObject go, string method)
         {
             foreach (var c in go.components.ToArray())
-                if (c is MonoBehaviour mb && mb.en && !mb.destroyed) Engine.Send(mb, method, args);
+                if (c is MonoBehaviour mb && mb.en && !mb.destroyed) Engine.Send(mb, method);
         }
         public static void KeyDown(KeyCode k) => Input.Press(k, true);
         public static void KeyUp(KeyCode k) => Input.Press(k, false);
@@ -52,11 +52,11 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        internal static string pendingScene, sceneName = "";
+        internal static string pendingScene;
         internal static double time, fixedTime;
         internal static int frame;
         static readonly LoopContext context = new LoopContext();
-        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static void Register(GameObject g) => objects.Add(g);
 
@@ -88,25 +88,21 @@ namespace UnityEngine
             else if (was && !now) StopCoroutines(c => !c.owner.go.activeInHierarchy);
         }
 
-        internal static MethodInfo Method(Type type, string name, int argc)
+        // The parameterless method of that name, looked up from the most derived class (private ones included), as Unity's messages.
+        static MethodInfo Method(Type type, string name)
         {
-            if (methods.TryGetValue((type, name, argc), out var m)) return m;
+            if (methods.TryGetValue((type, name), out var m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
                 foreach (var mi in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-                    if (mi.Name == name && !mi.IsAbstract && !mi.ContainsGenericParameters && (mi.GetParameters().Length == argc || mi.GetParameters().Length == 0))
-                    {
-                        m = mi;
-                        if (mi.GetParameters().Length == argc) break;
-                    }
-            return methods[(type, name, argc)] = m;
+                    if (mi.Name == name && !mi.IsAbstract && !mi.ContainsGenericParameters && mi.GetParameters().Length == 0) { m = mi; break; }
+            return methods[(type, name)] = m;
         }
 
-        internal static void Send(MonoBehaviour mb, string name, params object[] args)
+        internal static void Send(MonoBehaviour mb, string name)
         {
-            args = args ?? Array.Empty<object>();
-            var m = Method(mb.GetType(), name, args.Length);
+            var m = Method(mb.GetType(), name);
             if (m == null) return;
-            try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : args); }
+            try { m.Invoke(mb, null); }
             catch (TargetInvocationException e) { Log(e.InnerException); }
         }
 
@@ -150,7 +146,6 @@ namespace UnityEngine
                 else
                 {
                     foreach (var g in objects.ToArray()) DestroyNow(g);
-                    sceneName = n;
                     build();
                     FlushDestroys();
                 }
@@ -162,25 +157,10 @@ namespace UnityEngine
         {
             foreach (var g in objects.ToArray()) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear();
-            pendingScene = null; sceneName = "";
+            pendingScene = null;
             time = fixedTime = 0; frame = 0;
             Input.Clear();
             context.Clear();
-        }
-
-        internal static GameObject Find(string path)
-        {
-            bool rooted = path.StartsWith("/");
-            string p = path.TrimStart('/');
-            int i = p.IndexOf('/');
-            string first = i < 0 ? p : p.Substring(0, i);
-            foreach (var g in objects)
-                if (!g.destroyed && g.name == first && (!rooted || g.tr.par == null) && g.activeInHierarchy)
-                {
-                    var t = i < 0 ? g.tr : g.tr.Find(p.Substring(i + 1));
-                    if (t != null && t.go.activeInHierarchy) return t.go;
-                }
-            return null;
         }
 
         internal static void Destroy(Object o)

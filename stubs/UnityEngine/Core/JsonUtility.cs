@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
@@ -56,7 +55,7 @@ namespace UnityEngine
                 if (type == typeof(string)) return "";
                 if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
                 if (typeof(IList).IsAssignableFrom(type)) return Activator.CreateInstance(type);
-                return Serializable(type) && !Reaches(type, type, new HashSet<Type>()) ? RuntimeHelpers.GetUninitializedObject(type) : null;
+                return Cloner.SerializableClass(type) && !Reaches(type, type, new HashSet<Type>()) ? RuntimeHelpers.GetUninitializedObject(type) : null;
             }
         }
 
@@ -66,7 +65,7 @@ namespace UnityEngine
             foreach (var f in from.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 var t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
-                if (t == target || (Serializable(t) && Reaches(t, target, seen))) return true;
+                if (t == target || (Cloner.SerializableClass(t) && Reaches(t, target, seen))) return true;
             }
             return false;
         }
@@ -76,39 +75,26 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t) || t == typeof(DateTime)) return false;
             if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && Element(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Element(t.GetGenericArguments()[0]);
-            return Serializable(t);
+            if (Cloner.IsList(t)) return Element(t.GetGenericArguments()[0]);
+            return Cloner.SerializableClass(t);
         }
-        static bool Element(Type t) => !t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && Supported(t);
-        static bool Serializable(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType
-            && !typeof(Delegate).IsAssignableFrom(t) && !t.Assembly.GetName().Name.StartsWith("System");
+        static bool Element(Type t) => !t.IsArray && !Cloner.IsList(t) && Supported(t);
 
         static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new Resolver(),
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-            NullValueHandling = NullValueHandling.Include,
-            MaxDepth = 64,
         };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            var sw = new StringWriter();
-            using (var w = new JsonTextWriter(sw) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 })
-                JsonSerializer.Create(Settings).Serialize(w, obj);
-            return sw.ToString();
-        }
+        public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, Settings);
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrEmpty(json)) return null;
-            var o = Cloner.New(type);
+            if (string.IsNullOrEmpty(json)) return default;
+            var o = Cloner.New(typeof(T));
             JsonConvert.PopulateObject(json, o, Settings);
-            return o;
+            return (T)o;
         }
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
     }

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int nextId;
-        int id = ++nextId;
         string objName = "";
         internal bool destroyed;
 
@@ -17,7 +15,6 @@ namespace UnityEngine
             set { if (this is Component c && c.go != null) c.go.objName = value; else objName = value; }
         }
 
-        public int GetInstanceID() => id;
         internal static bool Alive(Object o) => (object)o != null && !o.destroyed;
         public static implicit operator bool(Object o) => Alive(o);
         public static bool operator ==(Object a, Object b)
@@ -28,13 +25,12 @@ namespace UnityEngine
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => o is Object x ? this == x : o == null && !Alive(this);
-        public override int GetHashCode() => id;
+        public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
-        internal Object CloneShallow() { var o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
-        public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, parent);
+        public static GameObject Instantiate(GameObject original) => Cloner.Instantiate(original, null);
+        public static GameObject Instantiate(GameObject original, Transform parent) => Cloner.Instantiate(original, parent);
     }
 
     public sealed class GameObject : Object
@@ -44,15 +40,12 @@ namespace UnityEngine
         internal Transform tr;
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
-            tr = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
-            tr.go = this;
-            this.components.Add(tr);
+            tr = new Transform { go = this };
+            components.Add(tr);
             Engine.Register(this);
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform => tr;
@@ -73,7 +66,7 @@ namespace UnityEngine
             if (t == typeof(Transform)) return tr;
             if (t == typeof(RectTransform)) { if (!(tr is RectTransform)) tr.ReplaceWith(new RectTransform()); return tr; }
             foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (var rt in new[] { rc.m_Type0, rc.m_Type1 })
                     if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             return AddRaw(t, true);
         }
@@ -103,41 +96,35 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t) l.Add(t);
             return l.ToArray();
         }
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>()
         {
-            var a = GetComponentsInChildren<T>(includeInactive);
+            var a = GetComponentsInChildren<T>();
             return a.Length > 0 ? a[0] : default;
         }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>()
         {
             var l = new List<T>();
-            Collect(this, l, includeInactive);
+            Collect(this, l);
             return l.ToArray();
         }
-        static void Collect<T>(GameObject g, List<T> l, bool inactive)
+        static void Collect<T>(GameObject g, List<T> l)
         {
-            if (!inactive && !g.activeInHierarchy) return;
+            if (!g.activeInHierarchy) return;
             foreach (var c in g.components) if (c is T t) l.Add(t);
-            foreach (var ch in g.tr.children.ToArray()) Collect(ch.go, l, inactive);
+            foreach (var ch in g.tr.children.ToArray()) Collect(ch.go, l);
         }
-        public T GetComponentInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
         {
             for (var t = tr; t != null; t = t.par)
-                if (includeInactive || t.go.activeInHierarchy)
+                if (t.go.activeInHierarchy)
                 {
                     var c = t.go.GetComponent<T>();
                     if (c != null) return c;
                 }
             return default;
         }
-        public bool CompareTag(string t) => tag == t;
 
-        public static GameObject Find(string name) => Engine.Find(name);
-        public static GameObject FindWithTag(string tag)
-        {
-            var a = FindGameObjectsWithTag(tag);
-            return a.Length > 0 ? a[0] : null;
-        }
+        public static GameObject Find(string name) => Engine.objects.Find(g => !g.destroyed && g.name == name && g.activeInHierarchy);
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var l = new List<GameObject>();

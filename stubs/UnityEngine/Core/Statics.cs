@@ -14,14 +14,7 @@ namespace UnityEngine
         public static int frameCount => Engine.frame;
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        LeftShift = 304, Mouse0 = 323, Mouse1, Mouse2
-    }
+    public enum KeyCode { Tab = 9, Escape = 27, Space = 32 }
 
     public static class Input
     {
@@ -95,7 +88,6 @@ namespace UnityEngine
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
             public Dictionary<string, float> floats = new Dictionary<string, float>();
-            public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
         static Data data;
         static string file;
@@ -123,12 +115,10 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => Get(D.ints, key, defaultValue);
         public static float GetFloat(string key, float defaultValue = 0f) => Get(D.floats, key, defaultValue);
-        public static string GetString(string key, string defaultValue = "") => Get(D.strings, key, defaultValue);
         public static void SetInt(string key, int value) => Set(D.ints, key, value);
         public static void SetFloat(string key, float value) => Set(D.floats, key, value);
-        public static void SetString(string key, string value) => Set(D.strings, key, value);
-        public static bool HasKey(string key) => D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key);
-        public static void DeleteKey(string key) { D.ints.Remove(key); D.floats.Remove(key); D.strings.Remove(key); }
+        public static bool HasKey(string key) => D.ints.ContainsKey(key) || D.floats.ContainsKey(key);
+        public static void DeleteKey(string key) { D.ints.Remove(key); D.floats.Remove(key); }
         public static void Save() => File.WriteAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json"), JsonConvert.SerializeObject(D, Formatting.Indented));
     }
 
@@ -137,33 +127,16 @@ namespace UnityEngine
         static string S(object m) => m == null ? "Null" : m.ToString();
         public static void Log(object message) => System.Console.Error.WriteLine(S(message));
         public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message) => System.Console.Error.WriteLine("Warning: " + S(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => System.Console.Error.WriteLine("Error: " + S(message));
-        public static void LogError(object message, Object context) => LogError(message);
     }
 
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TextAreaAttribute : Attribute
-    {
-        public readonly int minLines, maxLines;
-        public TextAreaAttribute() : this(3, 3) { }
-        public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
-    }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    public sealed class SerializeField : Attribute { }
+    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    public class TextAreaAttribute : Attribute { }
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0, m_Type1;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }

@@ -3,10 +3,7 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public int clickCount = 1;
-        public InputButton button;
-        public Vector2 position;
     }
 
     public interface IEventSystemHandler { }

@@ -20,6 +20,6 @@ namespace UnityEngine.UI
 
     public class RawImage : Graphic
     {
-        public Texture texture;
+        public RenderTexture texture;
     }
 }

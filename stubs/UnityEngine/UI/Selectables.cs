@@ -8,8 +8,7 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public Graphic targetGraphic;
-        public static Selectable selected;
-        public void Select() { selected = this; }
+        public void Select() { }
     }
 
     public class Button : Selectable
@@ -56,9 +55,6 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text;
-            public Sprite image;
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
         }
 
         int _value;
@@ -86,27 +82,15 @@ namespace UnityEngine.UI
 
         public void ClearOptions() { options.Clear(); _value = 0; RefreshShownValue(); }
         public void AddOptions(List<OptionData> newOptions) { options.AddRange(newOptions); RefreshShownValue(); }
-        public void AddOptions(List<string> newOptions)
-        {
-            foreach (var s in newOptions) options.Add(new OptionData(s));
-            RefreshShownValue();
-        }
     }
 
     public class InputField : Selectable
     {
         string _text = "";
-        public bool isFocused;
-        public UnityEvent<string> onValueChanged = new UnityEvent<string>();
         public UnityEvent<string> onEndEdit = new UnityEvent<string>();
+        public string text { get { return _text; } set { _text = value ?? ""; } }
 
-        public string text
-        {
-            get { return _text; }
-            set { value = value ?? ""; if (value == _text) return; _text = value; onValueChanged.Invoke(value); }
-        }
-
-        public void ActivateInputField() { isFocused = true; }
+        public void ActivateInputField() { }
     }
 
     public class ScrollRect : MonoBehaviour
