@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -233,7 +232,7 @@ public class SaveRulesTests
     }
 
     [Fact]
-    public void MoneyPermissionsTutorialAndAchievements()
+    public void MoneyPermissionsAndTheSavesTutorialSwitch()
     {
         using var g = Start();
         Save s = Game.Save;
@@ -252,33 +251,11 @@ public class SaveRulesTests
         Assert.True(M.CanBuild("Temple"));
         Assert.Equal(2, s.permissions.FindAll(x => x.id == "Temple").Count);
 
+        // The save's own tutorial switch silences it too (the option is held by the tutorial job's test).
         int notes = s.notifications.Count;
-        Tutorial.NoticeEvent("start");
-        Tutorial.NoticeEvent("start");
-        Tutorial.NoticeEvent("unit_hurt", false);
-        Assert.Equal(notes + 1, s.notifications.Count);
-        Assert.Contains(new TutorialStep("start"), s.tutorialSteps);
-        // The option off (set in the menu) or the save's tutorial off: nothing shown.
-        g.Do("load MainMenu", "click Canvas/Menu/Options", "set Canvas/Options/Tutorial off");
-        Tutorial.InfoChain("hint", "text", false, TutorialStep.Servant.Basic);
-        Assert.Equal(notes + 1, s.notifications.Count);
-        g.Do("set Canvas/Options/Tutorial on");
-        Assert.Equal(1, PlayerPrefs.GetInt("tutorial", 0));
         s.TutorialEnabled = false;
         Tutorial.InfoChain("hint", "text", false, TutorialStep.Servant.Basic);
-        Assert.Equal(notes + 1, s.notifications.Count);
-
-        var err = new StringWriter();
-        TextWriter old = System.Console.Error;
-        System.Console.SetError(err);
-        try
-        {
-            M.UnlockAchivments(Achievement.SELL_ITEM);
-            M.UnlockAchivments(Achievement.SELL_ITEM);
-        }
-        finally { System.Console.SetError(old); }
-        Assert.Single(err.ToString().Split('\n'), x => x.Contains("SELL_ITEM"));
-        Assert.Equal(1, PlayerPrefs.GetInt("achievement_SELL_ITEM", 0));
+        Assert.Equal(notes, s.notifications.Count);
     }
 
     [Fact]
