@@ -25,7 +25,7 @@ public class ProtectUnitAbility : Ability
 
     protected override void OnTargetedUnitAction(UnitControl unit, UnitControl target)
     {
-        target.AddEffect(new BaseBuffEffect(BaseBuffEffect.Type.Defense, defense, cooldown) {name = GetID()});
+        target.AddEffect(new BaseBuffEffect(BaseBuffEffect.Type.Defense, defense, cooldown) {name = GetID(), additionalStrings = {{"_defense", defense.ToString()}}});
     }
 
     /// <summary>

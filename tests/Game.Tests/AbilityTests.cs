@@ -143,6 +143,15 @@ public class AbilityTests
     }
 
     [Fact]
+    public void ProtectedAllysEffectTooltipShowsItsDefense()
+    {
+        using var g = Setup("ProtectUnitAbility");
+        Cast(g, 5, 4);
+        UnitManager.getInstance().Select(ally);
+        Assert.Contains("Ally gets +20 defense for 2 turns.", g.Do("frames 2", "hover Canvas/Effects/ProtectUnitAbility", "show Canvas/Tooltip"));
+    }
+
+    [Fact]
     public void TeleportGoesOnlyToAFreeTileInRange()
     {
         using var g = Setup("TeleportAbility");

@@ -159,6 +159,9 @@ public class BuildingTests
         string rows = g.Do("click Island/Castle", "show Windows/UpgradeWindow/Skills");
         Assert.Contains("BandageAbility/AddButton: [button disabled]", rows);
         Assert.Contains("WaitAbility/NotDiscovered", rows);
+        Assert.Contains("Heals self by 3.", g.Do("hover Windows/UpgradeWindow/Skills/BandageAbility", "show Canvas/Tooltip"));
+        // The castle teaches soldiers only: the King and the soldier, not the archer.
+        Assert.DoesNotContain("unit_2", g.Do("tree Windows/UpgradeWindow/Units"));
 
         Cheat(g, "add_skill_points");
         g.Do("click Windows/UpgradeWindow/CloseButton", "click Island/Castle", "click Windows/UpgradeWindow/Skills/BandageAbility/AddButton");
