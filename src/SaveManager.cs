@@ -143,7 +143,7 @@ public class SaveManager
         MoneyChanged();
     }
 
-    // Redraws the campaign's gold (the IUpdateMoney listener) when a campaign is open.
+    // Redraws the campaign's gold when a campaign is open.
     void MoneyChanged()
     {
         if (CampainMaster.HasInstance()) CampainMaster.Instance.RefreshMoney();
