@@ -286,12 +286,7 @@ public static class CampainScene
         Inventory inv = Kit.Child<Inventory>(name, parent);
         inv.id = id;
         inv.itemsParent = inv.transform;
-        GameObject item = inv.itemPrefab = Kit.Prefab("Item");
-        ItemControl c = Kit.Add<ItemControl>(item);
-        c.icon = Kit.Image("Icon", item);
-        c.amount = Kit.Text("Amount", item);
-        c.canvasGroup = Kit.Add<CanvasGroup>(item);
-        c.tooltip = Kit.Add<TooltipParser>(item);
+        inv.itemPrefab = CombatScene.Item();
         return inv;
     }
 

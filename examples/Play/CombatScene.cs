@@ -209,7 +209,8 @@ public static class CombatScene
         return go;
     }
 
-    static GameObject Item()
+    /// <summary>An inventory entry: icon, amount and tooltip.</summary>
+    internal static GameObject Item()
     {
         GameObject go = Kit.Prefab("Item");
         ItemControl item = Kit.Add<ItemControl>(go);
