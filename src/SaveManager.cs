@@ -324,6 +324,7 @@ public class SaveManager
                 progress.Lose = false;
                 progress.faction = Faction.Type.Player;
                 progress.Integrated = true;
+                save.missions.RemoveAll(x => x.type == Mission.Type.Conquest && x.place == reword.place);
                 UnlockAchivments(Achievement.CAPTURE_LAND);
                 break;
             case Reword.RewordType.KINGDOM_TILE:

@@ -61,7 +61,7 @@ public class KingdomTests
     public void EnemyIsland_DialogLoadsIt_GuildConqueredAndItsGoldClaimed()
     {
         using var g = BuildingTests.Camp();
-        Cheat(g, "aef");
+        Cheat(g, "ef");
         Assert.Equal(Faction.Type.Enemy, Place(Mission.Place.Plains).faction);
         g.Do("click GUI/MissionsButton", "frames 2", "click Windows/MissionsWindow/Plains/ConquestButton");
         Assert.Contains("Invade this kingdom?", g.Do("show ConquerDialog"));
@@ -86,6 +86,7 @@ public class KingdomTests
         Assert.Equal(Mission.Place.Home, Game.Save.place);
         Assert.Equal(Faction.Type.Player, plains.faction);
         Assert.Contains("PlayerFaction/Kingdoms: \"" + plains.Name + "\"", g.Do("click GUI/FactionsButton", "show Windows/FactionWindow"));
+        Assert.DoesNotContain("Plains/Missions", g.Do("click Windows/FactionWindow/CloseButton", "click GUI/MissionsButton", "frames 2", "show Windows/MissionsWindow/Plains"));
     }
 
     [Fact]
