@@ -137,7 +137,8 @@ public class BuildingTests
         Game.Save.TurnToNextEvent = 99;
         Game.Save.Event = null;
         Game.Save.Gold = 40;
-        Assert.Contains("ExpeditionButton: [button disabled]", g.Do("click Windows/GuildWindow/CloseButton", "click Island/Guild", "show Windows/GuildWindow"));
+        shown = g.Do("click Windows/GuildWindow/CloseButton", "click Island/Guild", "show Windows/GuildWindow");
+        Assert.Contains("ExpeditionButton: [button disabled]", shown);
         g.Do("click Windows/GuildWindow/Expedition/ExpeditionButton");
         Assert.Null(Game.Save.Event);
 
@@ -148,7 +149,8 @@ public class BuildingTests
         Assert.Contains("Name: \"Expedition\"", g.Do("show GUI/Event"));
         Assert.Contains("prepering for expedition", g.Do("click Island/Guild", "show Windows/GuildWindow"));
         g.Do("click Windows/GuildWindow/CloseButton", "click GUI/SkipTurnButton", "click GUI/SkipTurnButton", "click GUI/SkipTurnButton");
-        Assert.Contains(Game.Save.missions, m => m.type == Mission.Type.Boss);
+        Mission boss = Game.Save.missions.Find(m => m.type == Mission.Type.Boss);
+        Assert.Contains("BuildingName: \"" + Database.Instance.Buildings.Find(b => b.id == boss.reword.permission.id).name + "\"", shown);
         Assert.Contains("ready for expedition", g.Do("click Island/Guild", "show Windows/GuildWindow"));
     }
 
