@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Battle
@@ -18,6 +19,11 @@ public class Battle
     
     public Mission Mission;
     public string tilesName;
+    /// <summary>
+    /// Each unit's state as GameMaster.Build first found it; every build of the battle starts the
+    /// units from a copy of it.
+    /// </summary>
+    public Dictionary<Unit, UnitState> StartStates;
 
     /// <summary>
     /// Null tiles fall back to indices 0 through 8; the background starts light blue until

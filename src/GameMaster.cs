@@ -1,6 +1,7 @@
 using HeroEditor.Common;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -866,6 +867,14 @@ public class GameMaster : MonoBehaviour, ParserInterface, IInventoryReciever
 
         if (battle != null)
         {
+            // A reload builds the same battle again, so its units start from the states of the first
+            // build, not from what the fight left in them.
+            battle.StartStates = battle.StartStates ?? battle.PlayerParty.units.Concat(battle.EnemyParty.units).ToDictionary(x => x, x => x.UnitState);
+            foreach (var start in battle.StartStates)
+            {
+                start.Key.UnitState = new UnitState { health = start.Value.health, points = start.Value.points };
+            }
+
             foreach (Unit unit in battle.PlayerParty.units)
             {
                 unitManager.AddNewUnit(unit);

@@ -178,11 +178,15 @@ public class BattleFlowTests
         using var g = new Game("Combat");
         g.Do("frames 3");
         g.Do(Deploy);
-        g.Do("click Canvas/Actions/Menu", "click Canvas/ExitMenu/Reload", "wait 1");
+        string States() => string.Join(",", Units("player").Concat(Units("enemy")).Select(u => u.party + u.name + u.Health + "/" + u.MaxHealth).OrderBy(n => n));
+        string start = States();
+        foreach (string party in new[] { "player", "enemy" }) { Units(party)[0].Hit(5); Units(party)[1].Hit(1000); }
+        g.Do("wait 2", "click Canvas/Actions/Menu", "click Canvas/ExitMenu/Reload", "wait 1");
         Assert.Contains("Canvas/Deploy/Left: \"4\"", g.Do("show Canvas/Deploy"));
         Assert.Equal(4, Units("enemy").Length);
         Assert.Empty(Units("player"));
         g.Do(Deploy);
+        Assert.Equal(start, States()); // the hurt and the killed of both sides back as they began
         g.Do("click Canvas/ConsoleButton", "type Canvas/Console/Input lost_battle", "wait 2", "click Canvas/Lose/Continue", "wait 1");
         string tree = g.Do("tree", "show Canvas/Title");
         Assert.DoesNotContain("Map", tree);
@@ -192,13 +196,18 @@ public class BattleFlowTests
         using var g2 = new Game("MainMenu");
         g2.Do(Campaign("unit_2"));
         g2.Do("click Windows/AttackWindow/AttackButton", "wait 3", "click Map/Tile_0_0", "wait 1");
-        string enemies = string.Join(",", Units("enemy").Select(u => u.name + u.MaxHealth).OrderBy(n => n));
+        start = States();
         int missions = Game.Save.missions.Count;
+        Units("player")[0].Hit(5);
         g2.Do("key Escape", "click Canvas/ExitMenu/Reload", "wait 1");
         Assert.Contains("Canvas/Deploy/Left: \"1\"", g2.Do("show Canvas/Deploy"));
-        Assert.Equal(enemies, string.Join(",", Units("enemy").Select(u => u.name + u.MaxHealth).OrderBy(n => n)));
-        g2.Do("click Map/Tile_0_0", "wait 1", "click Canvas/ConsoleButton", "type Canvas/Console/Input win_battle", "wait 1", "click Canvas/Win/Continue", "wait 2");
+        g2.Do("click Map/Tile_0_0", "wait 1");
+        Assert.Equal(start, States());
+        Units("player")[0].Hit(5);
+        float hurt = Units("player")[0].Health;
+        g2.Do("click Canvas/ConsoleButton", "type Canvas/Console/Input win_battle", "wait 1", "click Canvas/Win/Continue", "wait 2");
         Assert.Equal(missions - 1, Game.Save.missions.Count);
+        Assert.Contains(Game.Save.units, u => u.UnitState.health == hurt); // the save's unit keeps the reloaded fight's result
         Assert.Contains("GUI/Gold", g2.Do("show GUI"));
     }
 
