@@ -135,7 +135,9 @@ public static class CombatScene
         gm.EffectUI = Kit.Add<EffectUI>(Kit.Obj("Effects", canvas));
         gm.EffectUI.gameMaster = gm;
         gm.EffectUI.unitInfo = selected;
-        gm.EffectUI.EffectsToCreate = new List<EffectUI.EffectData>();
+        // The type-level entry of the stackable item effect: its icon, and the text of its database entry.
+        Skill bonus = gm.Database.Skills.Find(s => s.id == "BaseBonusEffect");
+        gm.EffectUI.EffectsToCreate = new List<EffectUI.EffectData> { new EffectUI.EffectData { name = bonus.id, icon = Kit.Sprite, description = bonus.description } };
         gm.EffectUI.EffectIconPrefab = Kit.Prefab("EffectIcon");
         Kit.Add<Image>(gm.EffectUI.EffectIconPrefab);
         Kit.Add<EffectTooltip>(gm.EffectUI.EffectIconPrefab);

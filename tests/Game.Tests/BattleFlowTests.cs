@@ -90,6 +90,21 @@ public class BattleFlowTests
     }
 
     [Fact]
+    public void ItemBonusesOfDifferentAndOfTheSameStatAreAllKept()
+    {
+        using var g = new Game("Combat");
+        foreach (string id in new[] { "scroll_defense", "potion_points", "scroll_attack_1" }) Game.Save.AddItem(id, 2);
+        g.Do("frames 3");
+        g.Do(Deploy);
+        UnitControl u = UnitManager.getInstance().getSelectedUnit();
+        int attack = u.AttackHit, defense = u.Defense, points = u.MaxPoints;
+
+        foreach (string id in new[] { "scroll_defense", "potion_points", "scroll_attack_1", "scroll_attack_1" })
+            g.Do("click Canvas/Actions/Items", "click Canvas/Inventory/Items/" + id);
+        Assert.Equal((attack + 2, defense + 20, points + 1), (u.AttackHit, u.Defense, u.MaxPoints));
+    }
+
+    [Fact]
     public void PeacefulGoldWinsOnlyWhenAffordable()
     {
         using var g = new Game("MainMenu");
