@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Tutorial messages: each id is shown once per save (remembered in Save.tutorialSteps) as a
-/// campaign notification, and none while the tutorial option or the save's tutorial is off.
+/// campaign notification, or in the tooltip outside the campaign, and none while the tutorial
+/// option or the save's tutorial is off.
 /// </summary>
 public static class Tutorial
 {
@@ -45,12 +46,15 @@ public static class Tutorial
             return;
         }
         save.tutorialSteps.Add(step);
+        // Outside the campaign (a battle) there is no notification panel: shown at once in the tooltip.
+        if (!CampainMaster.HasInstance())
+        {
+            Info(text);
+            return;
+        }
         SaveManager.Instance.AddNotification(Notification.Type.JustText, storyMessage ? "News" : "Tutorial", text);
         // Shown at once in the campaign: callers such as SkipTurn add it after their own refresh.
-        if (CampainMaster.HasInstance())
-        {
-            CampainMaster.Instance.ShowNotifications();
-        }
+        CampainMaster.Instance.ShowNotifications();
     }
 
     /// <summary>

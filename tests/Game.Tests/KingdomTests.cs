@@ -111,6 +111,11 @@ public class KingdomTests
         Assert.Contains("no active object", g.Do("show Notification"));
         Assert.Contains("no active object", g.Do("click Island/Inn", "show Notification"));
         Assert.Contains("Recruit new units here.", g.Do("click Windows/TraderWindow/CloseButton", "click Island/Village", "show Notification"));
+
+        g.Do("click Notification/OKButton", "click Windows/RecrutWindow/CloseButton", "click GUI/MissionsButton", "frames 2", "click Notification/OKButton",
+            "click Windows/MissionsWindow/MissionPanel/Mission/ClaimButton", "frames 2", "click UnitList/Units/unit_1", "click Windows/AttackWindow/AttackButton", "wait 3");
+        Assert.Contains("deploy tiles", g.Do("show Canvas/Tooltip"));
+        Assert.DoesNotContain(Game.Save.notifications, n => n.text.Contains("deploy tiles"));
     }
 
     [Fact]
