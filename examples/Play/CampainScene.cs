@@ -127,9 +127,9 @@ public static class CampainScene
         UnitEditor editor = unitWindow.unitEditor = Kit.Add<UnitEditor>(uw);
         editor.unitLookAssigner = Look(uw);
         editor.unitLookDatabase = looks;
-        Kit.Slider("ArmorSet", uw, 69, v => { editor.SetArmorSet((int)v); editor.SetLook(); }).wholeNumbers = true;
-        Kit.Slider("Weapon", uw, 69, v => { editor.SetWeapon((int)v); editor.Render(); }).wholeNumbers = true;
-        Slider helmet = Kit.Slider("Helmet", uw, 69, v => { editor.SetHelmet((int)v); editor.Render(); });
+        (unitWindow.armorSetSlider = Kit.Slider("ArmorSet", uw, 69, v => { editor.SetArmorSet((int)v); editor.SetLook(); })).wholeNumbers = true;
+        (unitWindow.weaponSlider = Kit.Slider("Weapon", uw, 69, v => { editor.SetWeapon((int)v); editor.Render(); })).wholeNumbers = true;
+        Slider helmet = unitWindow.helmetSlider = Kit.Slider("Helmet", uw, 69, v => { editor.SetHelmet((int)v); editor.Render(); });
         helmet.wholeNumbers = true;
         helmet.minValue = -1;
         Kit.Button("RandomButton", uw, () => editor.Random(), "Random");

@@ -1,4 +1,5 @@
 using System.Linq;
+using HeroEditor.Common.Enums;
 using Xunit;
 
 /// <summary>Campaign buildings: recruit, heal, trade, mine, guild, upgrade, trader deal, unit look.</summary>
@@ -211,18 +212,30 @@ public class BuildingTests
     }
 
     [Fact]
-    public void UnitLook_DoubleClickOpensEditor_ArmourWeaponHelmetRandomKeptInSave()
+    public void UnitLook_DoubleClickOpensEditorAtTheLook_ArmourWeaponHelmetRandomKeptInSave_MageStillCasts()
     {
         using var g = Camp();
-        Unit unit = Game.Save.units[1];
+        Cheat(g, "unlock");
+        Cheat(g, "gold");
+        g.Do("click Island/Plot", "click \"Windows/BuildWindow/Buildings/Mage guild/BuildButton\"", "click Island/Plot", "click Windows/RecrutWindow/RecrutButton", "click Windows/RecrutWindow/CloseButton");
+        Unit unit = Game.Save.units.Find(u => u.type == Unit.Type.Mage);
         string path = "UnitList/Units/unit_" + unit.ID;
-        Assert.Contains("no active object", g.Do("click " + path, "show UnitWindows/UnitWindow"));
-        Assert.Contains("UnitName: \"" + unit.UnitPrefab.name + "\"", g.Do("click " + path, "click " + path, "show UnitWindows/UnitWindow"));
-        g.Do("set UnitWindows/UnitWindow/Weapon 7", "set UnitWindows/UnitWindow/ArmorSet 5", "set UnitWindows/UnitWindow/Helmet 9");
         UnitLook look = unit.UnitPrefab.unitLook;
+        Assert.Contains("no active object", g.Do("click " + path, "show UnitWindows/UnitWindow"));
+        string shown = g.Do("click " + path, "click " + path, "show UnitWindows/UnitWindow");
+        Assert.Contains("UnitName: \"" + unit.UnitPrefab.name + "\"", shown);
+        Assert.Contains("ArmorSet: slider " + look.Torso + "/69", shown);
+        Assert.Contains("Weapon: slider " + look.Weapon2H + "/69", shown);
+        Assert.Contains("Helmet: slider " + look.Helmet + "/69", shown);
+        g.Do("set UnitWindows/UnitWindow/Weapon 7", "set UnitWindows/UnitWindow/ArmorSet 5", "set UnitWindows/UnitWindow/Helmet 9");
         Assert.Equal(new[] { 5, 5, 7, 7, 9 }, new[] { look.Torso, look.Leg, look.Weapon1H, look.Weapon2H, look.Helmet });
         g.Do("click UnitWindows/UnitWindow/RandomButton");
         Assert.NotEqual("5,5,9", look.Torso + "," + look.Leg + "," + look.Helmet);
         Assert.Same(look, Game.Save.units.Find(u => u.ID == unit.ID).UnitPrefab.unitLook);
+
+        // In battle the edited mage still casts: its weapon type follows its type, not its look.
+        g.Do("click UnitWindows/UnitWindow/CloseButton", "click GUI/MissionsButton", "frames 2", "click Windows/MissionsWindow/MissionPanel/Mission/ClaimButton", "frames 2",
+            "click " + path, "click Windows/AttackWindow/AttackButton", "wait 3", "click Map/Tile_0_0", "wait 1");
+        Assert.Equal(WeaponType.Firearms2H, BattleTests.At(0, 0).character.WeaponType);
     }
 }

@@ -36,6 +36,12 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
+
+        public void SetValueWithoutNotify(float input)
+        {
+            float v = Mathf.Clamp(input, _minValue, _maxValue);
+            _value = wholeNumbers ? Mathf.Round(v) : v;
+        }
     }
 
     public class Toggle : Selectable
