@@ -45,8 +45,6 @@ public static class CampainScene
         GameObject canvas = Kit.Canvas();
         Tooltip tooltipStatic = Kit.Child<Tooltip>("TooltipStatic", canvas);
         Options options = MenuScene.OptionsWindow(canvas).GetComponent<Options>();
-        // CampainMaster.Start refreshes the option sliders, which must then be active.
-        options.gameObject.SetActive(true);
         Console console = MenuScene.MakeConsole(canvas);
         Kit.Button("ConsoleButton", canvas, () => console.Toggle(), "Console");
 

@@ -235,3 +235,13 @@ public class Wire : MonoBehaviour
         GetComponent<Button>().onClick.AddListener(() => target.GetType().GetMethod(method, Type.EmptyTypes).Invoke(target, null));
     }
 }
+
+/// <summary>Closes its object after the scene's first Start calls, as a window that the scene holds open for them and then closes.</summary>
+public class CloseAfterStart : MonoBehaviour
+{
+    void Update()
+    {
+        enabled = false;
+        gameObject.SetActive(false);
+    }
+}

@@ -52,10 +52,11 @@ public static class MenuScene
         Kit.Button("Console", m.menu, () => console.Toggle(), "Console");
     }
 
-    /// <summary>The options window (inactive; its Options wakes on first opening): volumes 0..100, resolution, fullscreen, tutorial.</summary>
+    /// <summary>The options window: volumes 0..100, resolution, fullscreen, tutorial. Open while the scene starts, so that its Options and the scene apply the stored options, then closed.</summary>
     public static GameObject OptionsWindow(GameObject parent)
     {
-        GameObject w = Kit.Obj("Options", parent, false);
+        GameObject w = Kit.Obj("Options", parent);
+        Kit.Add<CloseAfterStart>(w);
         Options o = Kit.Add<Options>(w);
         o.mixer = Kit.Mixer;
         o.master = Kit.Slider("Master", w, 100, v => o.SetMasterVolume());

@@ -33,6 +33,7 @@ public class CampaignTests
         Assert.Contains("\"King\"", screen);
         Assert.Equal(3, screen.Split("/Health:").Length - 1);
         Assert.Contains("BuildingName/Text: \"Castle\"", screen);
+        Assert.Contains("no active object", g.Do("show Canvas/Options"));
 
         // Clicks: a fallen tile does nothing, a tile not owned offers its conquest, and while a
         // window is open another tile's click goes to that window.

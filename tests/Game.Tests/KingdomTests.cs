@@ -100,11 +100,11 @@ public class KingdomTests
         Assert.Contains("no active object", g.Do("show Notification"));
         Assert.Single(Game.Save.tutorialSteps, s => s.id == "show_window_TraderWindow");
 
-        g.Do("click Windows/TraderWindow/CloseButton", "click Canvas/Options/Tutorial", "click Island/Village");
+        g.Do("click Windows/TraderWindow/CloseButton", "click GUI/MenuButton", "click Exit/OptionsButton", "click Canvas/Options/Tutorial", "click Canvas/Options/Close", "click Exit/BackButton", "click Island/Village");
         Assert.Contains("no active object", g.Do("show Notification"));
         Assert.DoesNotContain(Game.Save.tutorialSteps, s => s.id == "show_window_RecrutWindow");
 
-        string list = g.Do("click Windows/RecrutWindow/CloseButton", "click Canvas/Options/Tutorial", "click GUI/MenuButton", "click Exit/SaveExitButton", "frames 2",
+        string list = g.Do("click Windows/RecrutWindow/CloseButton", "click GUI/MenuButton", "click Exit/OptionsButton", "click Canvas/Options/Tutorial", "click Exit/SaveExitButton", "frames 2",
             "click Canvas/Menu/LoadGame", "tree Canvas/Saves/List");
         g.Do("click " + Regex.Match(list, @"Canvas/Saves/List/[^/\n]+/Load").Value, "frames 3");
         Assert.Equal(Mission.Place.Home, Game.Save.place);

@@ -96,7 +96,10 @@ public class MenuTests
             Assert.Equal(1280, Screen.width);
             Assert.False(Screen.fullScreen);
 
-            string shown = g.Do("load MainMenu", "click Canvas/Menu/Options", "show Canvas/Options");
+            mixer.Clear();
+            Assert.Contains("no active object", g.Do("load MainMenu", "frames 1", "show Canvas/Options"));
+            Assert.Equal(-10f, mixer["Master"], 3);
+            string shown = g.Do("click Canvas/Menu/Options", "show Canvas/Options");
             Assert.Contains("Master: slider 50/100", shown);
             Assert.Contains("Music/Value: \"5\"", shown);
             Assert.Contains("Sounds: slider 6/100", shown);
