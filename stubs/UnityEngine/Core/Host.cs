@@ -142,7 +142,7 @@ namespace UnityEngine
             {
                 string n = pendingScene;
                 pendingScene = null;
-                if (!scenes.TryGetValue(n, out var build)) Debug.LogError("Scene '" + n + "' couldn't be loaded because it has not been registered.");
+                if (!scenes.TryGetValue(n, out var build)) Debug.LogError("No scene named " + n + " is registered; nothing loaded.");
                 else
                 {
                     foreach (var g in objects.ToArray()) DestroyNow(g);
@@ -203,7 +203,7 @@ namespace UnityEngine
         {
             if (mb.destroyed || !mb.go.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+                Debug.LogError("No coroutine started on " + mb.name + ": it is inactive or destroyed.");
                 return null;
             }
             var c = new Coroutine { owner = mb, routine = routine };

@@ -58,7 +58,7 @@ namespace UnityEngine
         public static Color green => new Color(0, 1, 0);
         public static Color blue => new Color(0, 0, 1);
         public static Color white => new Color(1, 1, 1);
-        public static Color yellow => new Color(1, 0.921568632f, 0.0156862754f);
+        public static Color yellow => new Color(1, 1, 0);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f);
         public static Color grey => gray;
         public static Color HSVToRGB(float h, float s, float v)
@@ -122,40 +122,16 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     }
 
-    /// <summary>Unity's global xorshift128 generator, with its seeding and range rules.</summary>
+    /// <summary>The one generator the scripts draw from; InitState makes its draws repeat.</summary>
     public static class Random
     {
-        static uint x, y, z, w;
-        static Random() => InitState(Environment.TickCount);
-
-        public static void InitState(int seed)
-        {
-            x = (uint)seed;
-            y = x * 1812433253u + 1;
-            z = y * 1812433253u + 1;
-            w = z * 1812433253u + 1;
-        }
-
-        static uint Next()
-        {
-            uint t = x ^ (x << 11);
-            x = y; y = z; z = w;
-            return w = w ^ (w >> 19) ^ t ^ (t >> 8);
-        }
-
-        public static float value => (Next() & 0x7FFFFF) * (1f / 8388607f);
-
-        public static int Range(int min, int max)
-        {
-            if (min < max) return (int)(min + Next() % (uint)(max - min));
-            if (min > max) return (int)(min - Next() % (uint)(min - max));
-            return min;
-        }
-
-        public static float Range(float min, float max)
-        {
-            float t = value;
-            return min * t + (1 - t) * max;
-        }
+        static System.Random r = new System.Random();
+        public static void InitState(int seed) => r = new System.Random(seed);
+        // 0 to 1, both included.
+        public static float value => r.Next(0x1000001) / (float)0x1000000;
+        // Upper bound excluded; with max not above min, min.
+        public static int Range(int min, int max) => r.Next(min, Math.Max(min, max));
+        // Both ends included.
+        public static float Range(float min, float max) => min + (max - min) * value;
     }
 }
