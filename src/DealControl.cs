@@ -34,10 +34,6 @@ public class DealControl : MonoParser
 
     public void Accept()
     {
-        if (!SaveManager.Instance.HasDeal() || !SaveManager.Instance.HasMoney(SaveManager.Instance.GetSave().deal.amount))
-        {
-            return;
-        }
         Deal deal = SaveManager.Instance.GetSave().deal;
         SaveManager.Instance.SubMoney(deal.amount);
         MusicMaster.Instance.PlaySet("coin");

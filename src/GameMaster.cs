@@ -269,7 +269,6 @@ public class GameMaster : MonoBehaviour, ParserInterface, IInventoryReciever
             HoldTab = false;
         }
 
-        // Not while deploying: PlayerNextTurn would zero the points of the units already placed.
         if (Input.GetKeyDown(KeyCode.Space) && !deployingUnits)
         {
             PlayerNextTurn();

@@ -177,8 +177,7 @@ public class RandomItemWindow : CampainTileWindow
         CampainMaster.Instance.HideUnitList();
         // Each expedition raises this tile's price by 5 gold, and the refresh shows the new price.
         campainTile.tileData.Set("Cost", campainTile.tileData.GetInt("Cost") + 5);
-        // A new seed, as after a recruit: InitTile seeds Random from the tile, so without it every
-        // expedition from this tile rolled the same hurt and loot.
+        // A new seed for the tile, so the next expedition rolls its own hurt and loot.
         RefreshSeed();
         Refresh();
         SaveManager.Instance.UnlockAchivments(Achievement.DWARF_LIFE);

@@ -44,7 +44,7 @@ public class SaveManager
 
     /// <summary>
     /// A fresh save: every island at half reputation, Home as the player's capital, a party of the
-    /// King and two units, and the starting (sort 0) plans and skills when a Database is loaded.
+    /// King and two units, and the starting (sort 0) plans and skills.
     /// Nothing is written to disk.
     /// </summary>
     public void NewGame(SaveData data)
@@ -68,10 +68,7 @@ public class SaveManager
         save.AddUnit(prefabs.MakeUnit(Unit.Type.Soldier, 95));
         save.AddUnit(prefabs.MakeUnit(Unit.Type.Archer, 120));
 
-        if (Database.HasInstance())
-        {
-            Database.Instance.Permissions.FindAll(x => x.sort == 0).ForEach(AddPermission);
-        }
+        Database.Instance.Permissions.FindAll(x => x.sort == 0).ForEach(AddPermission);
     }
 
     /// <summary>
@@ -344,12 +341,11 @@ public class SaveManager
     }
 
     /// <summary>
-    /// The Database building of that type, or a bare one when no Database is loaded.
+    /// The Database building of that type.
     /// </summary>
     internal static Building GetBuilding(Building.Type type)
     {
-        Building building = Database.HasInstance() ? Database.Instance.Buildings.Find(x => x.type == type) : null;
-        return building ?? new Building { id = type.ToString(), name = type.ToString(), type = type };
+        return Database.Instance.Buildings.Find(x => x.type == type);
     }
 
     public bool HasEvent()
@@ -456,7 +452,7 @@ public class SaveManager
     public bool CanBuyBossMission()
     {
         return InHome() && !HasEvent() && save.TurnToNextBossMission <= 0 && !save.missions.Exists(x => x.type == Mission.Type.Boss)
-            && Database.HasInstance() && new MissionGenerator(save).GetNextPermission(Permission.Type.BUILDING) != null;
+            && new MissionGenerator(save).GetNextPermission(Permission.Type.BUILDING) != null;
     }
 
     /// <summary>
@@ -492,7 +488,7 @@ public class SaveManager
         AddMoney(income);
         AddNotification(Notification.Type.GoldSmall, "Income", "+" + income + " gold");
 
-        if (save.deal == null && Database.HasInstance() && UnityEngine.Random.Range(0, 4) == 0)
+        if (save.deal == null && UnityEngine.Random.Range(0, 4) == 0)
         {
             Reword reword = new MissionGenerator(save).MakeItemReword(100);
             if (reword != null)

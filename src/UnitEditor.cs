@@ -49,7 +49,7 @@ public class UnitEditor : MonoBehaviour
 
 	public void SetWeapon(int Weapon)
 	{
-		// Recorded (it was not), so SetLook keeps the chosen weapon when the armour set changes.
+		// SetLook reads it, so the chosen weapon stays when the armour set changes.
 		this.Weapon = Weapon;
 		unitLook.Weapon1H = Weapon;
 		unitLook.Weapon2H = Weapon;

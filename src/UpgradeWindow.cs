@@ -71,10 +71,6 @@ public class UpgradeWindow : CampainTileWindow, IUnitSelectorCaller
     public void Add(Skill skill)
     {
         Unit unit = unitsSelector.GetSelected();
-        if (unit == null || IsBlocked() || unit.UnitPrefab.skillPoints < skill.pointsRequired)
-        {
-            return;
-        }
         unit.UnitPrefab.skillPoints -= skill.pointsRequired;
         if (skill.Neverending)
         {

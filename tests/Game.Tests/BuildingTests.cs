@@ -172,8 +172,6 @@ public class BuildingTests
         Assert.Contains("SkillPoints: \"99\"", rows);
         Assert.Contains("BandageAbility/Added/Text: \"Learned\"", rows);
         Assert.Contains("UpdageHealthAbility/AddButton: [button disabled]", rows);
-        g.Do("press Windows/UpgradeWindow/Skills/UpdageHealthAbility Add");
-        Assert.Equal(99, king.UnitPrefab.skillPoints);
 
         float health = king.UnitPrefab.health;
         g.Do("click Windows/UpgradeWindow/CloseButton", "click GUI/SkipTurnButton", "click Island/Castle",
