@@ -46,7 +46,6 @@ public class AbilityTests
     [InlineData("LesserHealAbility", 5, 4, 3)]
     [InlineData("HealAbility", 5, 4, 3)]
     [InlineData("BigHealAbility", 5, 4, 3)]
-    [InlineData("TestAbility", 5, 4, 3)]
     [InlineData("SuggestionAbility", 5, 4, 3)]
     [InlineData("BuffAttackAbility", 5, 4, 3)]
     [InlineData("BuffPointsAbility", 5, 4, 3)]

@@ -135,7 +135,7 @@ public class BattleFlowTests
         Assert.Equal(missions - 1, s.missions.Count);
         Assert.Equal(type == Reword.RewordType.GOLD ? 200 : type == Reword.RewordType.KINGDOM ? 120 : 110, s.Gold); // 100 + reward + income (more with a kingdom)
         Assert.Equal(type == Reword.RewordType.ITEM, s.items.Exists(i => i.id == "potion_big"));
-        Assert.Equal(type == Reword.RewordType.KINGDOM, s.GetPlaceProgress(Mission.Place.Snow).faction == Faction.Type.Player);
+        Assert.Equal(type == Reword.RewordType.KINGDOM, s.GetPlaceProgress(Mission.Place.Snow).Win);
         Assert.Equal(2, s.units.Count(u => u.UnitPrefab.skillPoints == 1)); // the two that fought
         Assert.Equal(1, s.units.Find(u => u.Important).UnitPrefab.skillPoints);
         Assert.Equal((1, 1, 0), (s.statistics.Battles, s.statistics.WinBattles, s.statistics.LostBattles));

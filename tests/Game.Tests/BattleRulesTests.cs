@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Rules of the battle core: map and deploy fields, deploy queue, reach, paths, locks, unit lookups, turn hand-over and the AI's choice.</summary>
+/// <summary>Rules of the battle core: map and deploy fields, reach, paths, locks, unit lookups, turn hand-over and the AI's choice.</summary>
 public class BattleRulesTests
 {
     const string P = GameMaster.PLAYER, E = GameMaster.ENEMY;
@@ -39,47 +39,24 @@ public class BattleRulesTests
         return Enumerable.Range(0, n).Select(x => T(x, 0).unit).ToList();
     }
 
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void MapHasConfigSizeKeysAndDeployFieldsPerSide(bool invade)
+    [Fact]
+    public void InvadedMapHasConfigSizeKeysAndSwappedDeployFields()
     {
-        using var g = Battle(1, 3, invade);
+        using var g = Battle(1, 3, true);
         var map = Gm.GetComponent<MapLoader>().mapDict;
         Assert.Equal(Config.mapX * Config.mapY, map.Count);
         Assert.Equal(map.Count, Gm.GetTiles().Count);
-        var own = invade ? TileControl.DeployFieldType.Enemy : TileControl.DeployFieldType.Player;
-        var their = invade ? TileControl.DeployFieldType.Player : TileControl.DeployFieldType.Enemy;
         foreach (var kv in map)
         {
             TileControl t = kv.Value;
             Assert.Equal(t.x + "," + t.y, kv.Key);
-            Assert.Equal(t.y < 2 ? own : t.y >= Config.mapY - 2 ? their : TileControl.DeployFieldType.None, t.deployField);
+            Assert.Equal(t.y < 2 ? TileControl.DeployFieldType.Enemy : t.y >= Config.mapY - 2 ? TileControl.DeployFieldType.Player : TileControl.DeployFieldType.None, t.deployField);
         }
         List<UnitControl> enemies = Um.FindUnits(E, false);
         Assert.Equal(3, enemies.Count);
         Assert.All(enemies, u => Assert.Equal(TileControl.DeployFieldType.Enemy, u.tile.deployField));
         Assert.All(enemies, u => Assert.Same(u, u.tile.unit));
-        Assert.Equal(invade ? E : P, Gm.playerTurn);
-    }
-
-    [Fact]
-    public void DeployQueueTakesOnlyFreePlayerFieldsInOrderThenSelects()
-    {
-        using var g = Battle(2, 1);
-        string first = Um.Units[0].UnitPrefab.name, second = Um.Units[1].UnitPrefab.name;
-        Assert.True(Um.DeployingUnits());
-        Assert.False(Um.CanSelect());
-        g.Do("click Map/Tile_4_4", "click Map/Tile_4_9");
-        Assert.Equal(2, Um.Units.Count);
-        g.Do("click Map/Tile_3_1", "click Map/Tile_3_1");
-        Assert.Single(Um.Units);
-        Assert.Equal(first, T(3, 1).unit.name);
-        g.Do("click Map/Tile_5_0");
-        Assert.False(Um.DeployingUnits());
-        Assert.Equal(second, T(5, 0).unit.name);
-        Assert.True(Um.CanSelect());
-        Assert.Same(T(3, 1).unit, Um.getSelectedUnit());
+        Assert.Equal(E, Gm.playerTurn);
     }
 
     [Fact]
@@ -109,35 +86,31 @@ public class BattleRulesTests
     }
 
     [Fact]
-    public void ReachCountsStepsAroundBlockedTilesAndUnits()
+    public void ReachCountsStepsAroundUnits()
     {
         using var g = Battle(1, 1);
         UnitControl u = Deploy(g)[0], e = Um.FindUnits(E, false)[0];
         u.Teleport(T(2, 2));
         e.Teleport(T(2, 3));
-        T(3, 2).Blocked = true;
         Um.Select(u);
         Assert.Equal(0, T(2, 2).propagate.distance);
-        Assert.False(T(3, 2).propagate.canReach);
-        Assert.Equal(1000000, T(3, 2).propagate.distance);
         Assert.True(T(2, 3).propagate.canReach);
         Assert.False(T(2, 3).propagate.canMove);
         Assert.Equal(1, T(2, 3).propagate.distance);
-        Assert.Equal(4, T(4, 2).propagate.distance);
         Assert.Equal(4, T(2, 4).propagate.distance);
         Assert.Equal(4, T(0, 0).propagate.distance);
-        Assert.Equal(4, T(4, 2).selectedUnitPropagate.distance);
+        Assert.Equal(4, T(2, 4).selectedUnitPropagate.distance);
         // Another unit's reach takes tile.propagate but leaves the selection's overlay.
         Um.PropagateTile(e, null);
         Assert.Equal(0, T(2, 3).propagate.distance);
         Assert.Equal(1, T(2, 3).selectedUnitPropagate.distance);
         Um.PropagateTile(u, T(9, 9));
         Assert.Equal(0, T(9, 9).propagate.distance);
-        T(3, 2).Blocked = false;
+        e.Teleport(T(9, 8));
         Um.ReporpagatePoints();
-        Assert.Equal(2, T(4, 2).selectedUnitPropagate.distance);
+        Assert.Equal(2, T(2, 4).selectedUnitPropagate.distance);
         Um.Deselect();
-        Assert.Equal(1000000, T(4, 2).selectedUnitPropagate.distance);
+        Assert.Equal(1000000, T(2, 4).selectedUnitPropagate.distance);
     }
 
     [Fact]

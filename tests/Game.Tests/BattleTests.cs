@@ -64,6 +64,8 @@ public class BattleTests
         g.Do("click Map/Tile_5_5", "click Map/Tile_5_9");
         Assert.Equal(first, g.Do("show Canvas/Deploy"));
         g.Do("click Map/Tile_2_0", "click Map/Tile_2_0");
+        g.Do("click Map/Tile_2_0/Unit/" + At(2, 0).name + "/Mesh");
+        Assert.False(UnitManager.getInstance().isSelectingUnit());
         string next = g.Do("show Canvas/Deploy");
         Assert.Contains("Left: \"1\"", next);
         Assert.NotEqual(first, next);

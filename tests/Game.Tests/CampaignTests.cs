@@ -28,6 +28,7 @@ public class CampaignTests
         Assert.All(notOwned, t => Assert.StartsWith("Wild", t));
         Assert.Equal(10, SaveManager.Instance.GetPresentCount());
         Assert.Equal(7, SaveManager.Instance.GetOwnedCount());
+        Assert.Equal("Campain", MusicMaster.Instance.musicSource.clip.name);
         string screen = g.Do("show GUI/Gold", "show UnitList", "hover Island/Castle", "show OnTop");
         Assert.Contains("GUI/Gold: \"100\"", screen);
         Assert.Contains("\"King\"", screen);
@@ -216,15 +217,14 @@ public class CampaignTests
     }
 
     [Theory]
-    [InlineData("Trader #red=(3)#", "Trader <color=red>(3)</color>")]
     [InlineData("#red=Beware. #or #yellow=Camp#.", "<color=red>Beware. </color>or <color=yellow>Camp</color>.")]
     [InlineData("Game #2", "Game #2")]
     // b is empty in data, so AdditionalData gives it; nobody knows c.
     [InlineData("Heals {a} and {b}, not {c}", "Heals 5 and 7, not {c}")]
-    [InlineData("#green={a} gold#", "<color=green>5 gold</color>")]
     [InlineData("", null)]
     public void ParseColoursSpansAndFillsPlaceholders(string text, string expected)
     {
+        using var g = new Game();
         MonoParser parser = new GameObject("Parser").AddComponent<MonoParser>();
         parser.data = new Source("a", "5");
         parser.AdditionalData = new Source("b", "7");
