@@ -105,9 +105,8 @@ public class Database : MonoBehaviour
                 return effect.prefab;
             }
         }
-        // Unknown names fall back to the effect named "error"; if that entry is missing too, this
-        // recursion never ends.
-        return GetEffect("error");
+        // Unknown names fall back to the effect named "error"; if that entry is missing too, null.
+        return effectName == "error" ? null : GetEffect("error");
     }
 
     internal Sprite GetSprite(string spriteName)

@@ -44,7 +44,7 @@ public class Factory {
   internal Ability GetNeverendingAbility(Skill skill)
   {
     Ability ability = new NeverengingAbility(skill);
-    ability = Name(ability, skill.id);
+    ability = Name(ability, skill?.id);
     return ability;
   }
 

@@ -119,9 +119,9 @@ public class MissionGenerator
             if(progress != null)
             {
                 // The gold bonus grows with progress past half of progressFinish. For example,
-                // progress 8 with finish 10 gives (8 - 5) * 3 = +15. Below the halfway point the
-                // bonus is negative, and nothing stops the amount from going below zero.
-                mission.reword.amount += (progress.progress - progress.progressFinish / 2) * 3;
+                // progress 8 with finish 10 gives (8 - 5) * 3 = +9. Below the halfway point the
+                // bonus is negative, but the amount never goes below zero.
+                mission.reword.amount = Mathf.Max(0, mission.reword.amount + (progress.progress - progress.progressFinish / 2) * 3);
             }
         }
 
@@ -243,8 +243,7 @@ public class MissionGenerator
 
         Dificulty selectedDificulty = diffi[UnityEngine.Random.Range(0, diffi.Length)];
 
-        // At Home, the turn-based difficulty replaces the seeded pick. The mission still records
-        // Hard whatever was picked.
+        // At Home, the turn-based difficulty replaces the seeded pick.
         if (Save != null && Save.place == Mission.Place.Home)
         {
             selectedDificulty = FindDificulty();
@@ -255,7 +254,7 @@ public class MissionGenerator
         var rewordTypes = new Reword.RewordType[] { Reword.RewordType.KINGDOM_TILE };
         Mission mission = MakeMission(new MissionTitle("Conquest of " + place.Name, "none", battleType), rewordTypes, suggestedEnemies, Mission.Type.Regural);
         mission.place = place.place;
-        mission.dificulty = Dificulty.Hard;
+        mission.dificulty = selectedDificulty;
         mission.type = Mission.Type.ConquestTile;
         mission.battle = battleType;
 

@@ -137,12 +137,11 @@ public class Save : Itemable
         int tries = 5; /*protekt*/
         foreach (Mission mission in missions)
         {
-            // A conquest mission in a neutral region passes both checks and is added twice.
             if(placeProgress.FindAll(x => x.place == mission.place && (x.faction == Faction.Type.None || x.place == Mission.Place.Home)).Count == 1)
             {
                 narr.Add(mission);
             }
-            if (mission.type == Mission.Type.Conquest)
+            else if (mission.type == Mission.Type.Conquest)
             {
                 narr.Add(mission);
             }
@@ -326,12 +325,12 @@ public class Save : Itemable
     }
 
     /// <summary>
-    /// Uses &lt;= so a region may reach MaxMissions + 1 missions; throws if the region has no
+    /// True while the region holds fewer than MaxMissions missions; throws if the region has no
     /// progress entry.
     /// </summary>
     internal bool CanMakeMission(Mission.Place place)
     {
-        return missions.FindAll(x => x.place == place).Count <= placeProgress.Find(x => x.place == place).MaxMissions;
+        return missions.FindAll(x => x.place == place).Count < placeProgress.Find(x => x.place == place).MaxMissions;
     }
 
     internal bool DontHaveMissions(Mission.Place place)

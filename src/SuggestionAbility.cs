@@ -101,13 +101,13 @@ public class SuggestionAbility : Ability
                 case BaseBuffEffect.Type.Attack:
                     if (caster.RangeToNearestEnemy() < caster.Points)
                     {
-                        return target.AttackHit * (int)(amount / caster.Range(target)) ;
+                        return target.AttackHit * (int)(amount / Mathf.Max(1f, caster.Range(target))) ;
                     }
                     break;
                 case BaseBuffEffect.Type.Defense:
                     if (caster.RangeToNearestEnemy() < caster.Points)
                     {
-                        return target.Defense * (int)(amount / caster.Range(target)) / 10 ;
+                        return target.Defense * (int)(amount / Mathf.Max(1f, caster.Range(target))) / 10 ;
                     }
                     break;
                 case BaseBuffEffect.Type.Health:

@@ -595,8 +595,8 @@ public class TileControl : HitBehavior
                         {
 
                             // A neighbour is re-examined if it was never seen or a shorter route
-                            // to it exists now.
-                            if (!dict[xNew + "," + yNew].ping.processed || dict[xNew + "," + yNew].ping.distance > (current.ping.distance + 1))
+                            // to it exists now (an occupied tile costs 100).
+                            if (!dict[xNew + "," + yNew].ping.processed || dict[xNew + "," + yNew].ping.distance > (current.ping.distance + (dict[xNew + "," + yNew].unit != null ? 100 : 1)))
                             {
                                 var check = this.AnalyzePropagate(dict[xNew + "," + yNew], current);
                                 if (check.canPropagate)
@@ -623,7 +623,7 @@ public class TileControl : HitBehavior
         var propagateCheck = new UnitManager.PropagateCheck() { };
         if (checkTile.canReach)
         {
-            if (tileControl.ping.distance > parentTile.ping.distance + 1)
+            if (tileControl.ping.distance > parentTile.ping.distance + (tileControl.unit != null ? 100 : 1))
             {
                 if (tileControl.unit != null)
                 {

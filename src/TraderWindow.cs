@@ -74,6 +74,8 @@ public class TraderWindow : CampainTileWindow, IInventoryReciever
 
     public void Animate()
     {
+        // Refresh has just hidden the trade panel; it is shown again for its animation.
+        tradeObject.SetActive(true);
         tradeObject.GetComponent<Animation>().Play();
     }
 

@@ -1076,9 +1076,8 @@ public class UnitControl : HitBehavior
             });
         }
 
-        // Sorts by descending strength. The difference is truncated to int, so two moves whose
-        // strengths differ by less than 1 compare as equal and keep no guaranteed order.
-        bestAIMoves.Sort(delegate (BestAIMove a, BestAIMove b) { return (int)(b.strength - a.strength); });
+        // Sorts by descending strength.
+        bestAIMoves.Sort(delegate (BestAIMove a, BestAIMove b) { return b.strength.CompareTo(a.strength); });
         yield return null;
         foreach (BestAIMove bestAIMove in bestAIMoves)
         {
@@ -1610,7 +1609,7 @@ public class UnitControl : HitBehavior
         // Each iteration is one strike. AttackPerHit can exceed 1 through effects.
         for (int i = 0; i < AttackPerHit; i++)
         {
-            if (targetUnit == null)
+            if (targetUnit == null || targetUnit.Dead)
             {
                 //stop attacks when target unit dies
                 break;

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Xunit;
 using static BattleTests;
 
@@ -139,6 +140,16 @@ public class AbilityTests
             Assert.Equal(t.unit == null && t.Range(Tile(cx, cy)) <= radius ? 3 : 0, t.BlockedTime);
         g.Do("click Map/Tile_" + move, "wait 10");
         Assert.Same(caster, At(4, 4));
+    }
+
+    [Fact]
+    public void SuggestionAiScoresItsCasterLikeAnAdjacentAlly()
+    {
+        using var g = Setup("SuggestionAbility");
+        var suggestion = (SuggestionAbility)caster.abilities[0];
+        suggestion.buffType = BaseBuffEffect.Type.Attack;
+        var calcAI = typeof(Ability).GetMethod("CalcAI", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(UnitControl), typeof(UnitControl) });
+        Assert.Equal(caster.AttackHit * suggestion.amount, ((AbilityTarget)calcAI.Invoke(suggestion, new object[] { caster, caster })).score);
     }
 
     [Fact]

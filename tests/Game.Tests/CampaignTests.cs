@@ -157,6 +157,13 @@ public class CampaignTests
         Assert.Contains("AttackWindow/Title: \"" + b.title + "\"", screen);
         Assert.DoesNotContain("MissionsWindow", screen);
         Assert.Contains("AttackButton: [button disabled]", screen);
+
+        // Low reputation lowers a gold reward but never below nothing.
+        Game.Save.placeProgress.ForEach(p => p.Progress = 1);
+        Game.Save.missions.Clear();
+        g.Do("click Windows/AttackWindow/CloseButton", "click GUI/MissionsButton");
+        Assert.Contains(Game.Save.missions, m => m.reword.type == Reword.RewordType.GOLD);
+        Assert.All(Game.Save.missions.FindAll(m => m.reword.type == Reword.RewordType.GOLD), m => Assert.True(m.reword.amount >= 0));
     }
 
     [Fact]
