@@ -44,8 +44,7 @@ public class MissionGenerator
     public Mission Router(RouterType type)
     {
         // This bounds the retries, because every generator can return null. Once the counter drops
-        // below 5, the method returns null even if this pass built a mission, so at most 96
-        // attempts count.
+        // below 5 with no mission built, the method returns null, so at most 96 attempts count.
         int iterations = 100;
 
         Mission mission = null;
@@ -80,7 +79,7 @@ public class MissionGenerator
                     break;
             }
 
-            if (iterations < 5)
+            if (mission == null && iterations < 5)
                 return null;
         }
         

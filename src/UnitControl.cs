@@ -1491,7 +1491,7 @@ public class UnitControl : HitBehavior
                 type = BestAIMove.Type.Attack,
                 targetUnit = enemy,
                 strength = -strength + ((enemy.unit.type == Unit.Type.Mage) ? 10 : 0) +
-                 ((enemy.unit.type == Unit.Type.Mage) ? 5 : 0),
+                 ((enemy.unit.type == Unit.Type.Archer) ? 5 : 0),
                 overrideStrength = overrideStrength
             });
         }
@@ -1520,14 +1520,12 @@ public class UnitControl : HitBehavior
     }
 
     /// <summary>
-    /// The number of hits needed is damage divided by health, rounded up. This is the ratio the
-    /// other way round from a hits-to-kill count.
+    /// The number of hits needed is health divided by damage, rounded up.
     /// </summary>
     private int CalcPoints(UnitControl enemy)
     {
-        // If the target's health is 0, the division gives infinity.
-        int neededAttacks = (int)Mathf.Ceil(enemy.CalcHit(AttackHit) / enemy.Health);
-        // Example: 5 damage against 20 health gives Ceil(0.25) = 1 needed attack, then 30 / 1 +
+        int neededAttacks = (int)Mathf.Ceil(enemy.Health / enemy.CalcHit(AttackHit));
+        // Example: 5 damage against 20 health gives Ceil(4) = 4 needed attacks, then 30 / 4 +
         // (int)(ratio * 10).
         return (30 / neededAttacks) + (int)(enemy.HealthRatio * 10);
     }
