@@ -13,7 +13,7 @@ public class AbilityTooltip : TooltipParser
     {
         if (AbilityUI != null)
         {
-            AbilityUI.RegisterHoveredEffect(this);
+            AbilityUI.RegisterHoveredAbility(this);
         }
     }
 }

@@ -15,7 +15,7 @@ public class AbilityUI : MonoBehaviour, ParserInterface
     private UnitControl shownUnit;
     private List<GameObject> buttons = new List<GameObject>();
 
-    internal void RegisterHoveredEffect(AbilityTooltip tooltip)
+    internal void RegisterHoveredAbility(AbilityTooltip tooltip)
     {
         HoveredAbility = tooltip;
     }

@@ -92,7 +92,7 @@ public class AttackWindow : CampainWindow
         // Conquering a tile or a kingdom is an invasion, so the enemy moves first.
         bool invading = mission.type == Mission.Type.Conquest || mission.type == Mission.Type.ConquestTile;
         BattleRunner.RandomGenerateTiles generated = BattleRunner.GetRandomGenerateTile(mission.battle);
-        Battle battle = new Battle(new Party(units), new Party(mission.enemies), invading, "Campain", generated.Tiles, true, generated.Envs)
+        Battle battle = new Battle(new Party(units), new Party(mission.enemies), invading, "Campain", generated.Tiles, true, generated.Env)
         {
             Mission = mission,
             tilesName = generated.name

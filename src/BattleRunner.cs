@@ -63,13 +63,13 @@ public static class BattleRunner
     {
         public readonly string name;
         public int[] Tiles;
-        public int Envs;
+        public int Env;
 
-        public RandomGenerateTiles(string name, int[] tiles, int envs)
+        public RandomGenerateTiles(string name, int[] tiles, int env)
         {
             this.name = name;
             Tiles = tiles;
-            Envs = envs;
+            Env = env;
         }
     }
     /// <summary>
@@ -185,7 +185,7 @@ public static class BattleRunner
             "QuickBattle",
             generated.Tiles,
             true,
-            generated.Envs)
+            generated.Env)
         { tilesName = generated.name};
         Color backgroundColor;
         // If the parse failed the colour would stay at its default; this literal parses.

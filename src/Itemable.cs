@@ -37,11 +37,11 @@ public abstract class Itemable : BaseSaveItem
         ItemJar itemSave = new ItemJar(itemId, amount);
         if (items.Contains(itemSave))
         {
-            ItemJar b = items.Find(x => x.Equals(itemSave));
-            b.amount -= amount;
-            if (b.amount <= 0)
+            ItemJar stack = items.Find(x => x.Equals(itemSave));
+            stack.amount -= amount;
+            if (stack.amount <= 0)
             {
-                items.Remove(b);
+                items.Remove(stack);
             }
         }
         else

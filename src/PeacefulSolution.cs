@@ -56,8 +56,8 @@ public class PeacefulSolution : MonoBehaviour, ParserInterface
         // suggestion is 80/4 = 20, clamped to 15. Poison is 20*2 = 40. Magic is 20*3 = 60.
         // Redirect is 20*2 = 40, clamped up to 50. An empty enemy party divides by zero.
         SugesstionChance = Mathf.Clamp(SUGGESTION_CHANCE / battle.EnemyParty.units.Count, 1, 15);
-        PosionChance = Mathf.Clamp((MAGIC_CHANCE / battle.EnemyParty.units.Count) * 2, 30, 100);
-        MagicChance = Mathf.Clamp((POSION_CHANCE/ battle.EnemyParty.units.Count) * 3, 40, 100);
+        PosionChance = Mathf.Clamp((POSION_CHANCE / battle.EnemyParty.units.Count) * 2, 30, 100);
+        MagicChance = Mathf.Clamp((MAGIC_CHANCE/ battle.EnemyParty.units.Count) * 3, 40, 100);
         RedirectChance = Mathf.Clamp((REDIRECT_CHANCE / battle.EnemyParty.units.Count)*2 , 50, 100);
 
         // The Get*Chance helpers return only 0 or 1, so each true chance is either the base chance
@@ -142,8 +142,8 @@ public class PeacefulSolution : MonoBehaviour, ParserInterface
 
     private int GetRedirectChance(Save save, Battle battle)
     {
-        ItemJar am = save.items.Find(x => x.id == "map");
-        if (am != null && am.amount > 0)
+        ItemJar jar = save.items.Find(x => x.id == "map");
+        if (jar != null && jar.amount > 0)
         {
             return 1;
         }
@@ -170,8 +170,8 @@ public class PeacefulSolution : MonoBehaviour, ParserInterface
 
     private int GetMagicChance(Save save, Battle battle)
     {
-        ItemJar am = save.items.Find(x => x.id == "magic_gem");
-        if (am != null && am.amount > 0)
+        ItemJar jar = save.items.Find(x => x.id == "magic_gem");
+        if (jar != null && jar.amount > 0)
         {
             return 1;
         }
@@ -194,8 +194,8 @@ public class PeacefulSolution : MonoBehaviour, ParserInterface
 
     private int GetPosionChance(Save save, Battle battle)
     {
-        ItemJar am = save.items.Find(x => x.id == "posion");
-        if (am != null && am.amount > 0)
+        ItemJar jar = save.items.Find(x => x.id == "posion");
+        if (jar != null && jar.amount > 0)
         {
             return 1;
         }
@@ -218,8 +218,8 @@ public class PeacefulSolution : MonoBehaviour, ParserInterface
 
     private int GetSugesstionChance(Save save, Battle battle)
     {
-       Unit m = battle.PlayerParty.units.Find(x => x.UnitPrefab.HasSkill("SuggestionAbility"));
-       if (m != null)
+       Unit unit = battle.PlayerParty.units.Find(x => x.UnitPrefab.HasSkill("SuggestionAbility"));
+       if (unit != null)
        {
            return 1;
        }
@@ -250,10 +250,10 @@ public class PeacefulSolution : MonoBehaviour, ParserInterface
     private bool CheckWin(int chance)
     {
         Random.InitState((int) (Time.time * 1000)); 
-        var a = Random.Range(0, 100);
-        Debug.Log(a, gameObject);
+        var roll = Random.Range(0, 100);
+        Debug.Log(roll, gameObject);
         Debug.Log(chance, gameObject);
-        if (a <= chance)
+        if (roll <= chance)
         {
             return true;
         }

@@ -483,8 +483,8 @@ public class TileControl : HitBehavior
     /// </summary>
     public TileControl FindNextTileInPath(bool ForMove = true)
     {
-        var gameMaster = GameMaster.getInstance().GetComponent<MapLoader>();
-        var dict = gameMaster.mapDict;
+        var mapLoader = GameMaster.getInstance().GetComponent<MapLoader>();
+        var dict = mapLoader.mapDict;
         int currentIndex = this.propagate.distance;
         for (int xoffset = -1; xoffset <= 1; xoffset ++)
         {
@@ -519,8 +519,8 @@ public class TileControl : HitBehavior
     /// </summary>
     public TileControl FindNextPing()
     {
-        var gameMaster = GameMaster.getInstance().GetComponent<MapLoader>();
-        var dict = gameMaster.mapDict;
+        var mapLoader = GameMaster.getInstance().GetComponent<MapLoader>();
+        var dict = mapLoader.mapDict;
         int currentIndex = this.ping.distance;
         for (int xoffset = -1; xoffset <= 1; xoffset ++)
         {
@@ -558,8 +558,8 @@ public class TileControl : HitBehavior
     /// </summary>
     public void PropagatePing()
     {
-        var gameMaster = GameMaster.getInstance().GetComponent<MapLoader>();
-        var dict = gameMaster.mapDict;
+        var mapLoader = GameMaster.getInstance().GetComponent<MapLoader>();
+        var dict = mapLoader.mapDict;
         var stack = new Stack<TileControl>();
         //Reset
         int counter;

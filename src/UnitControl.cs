@@ -1031,8 +1031,8 @@ public class UnitControl : HitBehavior
         yield return null;
         // MoveByPingAI and MoveAI run only when MoveToEnemyAI found no Move candidate. They are
         // fallbacks for when no enemy can be reached through the propagated tiles.
-        var abilityBestMove = bestAIMoves.Find(x => x.type == BestAIMove.Type.Move);
-        if (abilityBestMove == null)
+        var moveCandidate = bestAIMoves.Find(x => x.type == BestAIMove.Type.Move);
+        if (moveCandidate == null)
         {
             MoveByPingAI();
             yield return null;
