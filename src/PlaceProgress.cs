@@ -25,7 +25,7 @@ public class PlaceProgress
     public string Name = "Kingdom";
     public Faction.Type faction = Faction.Type.None;
     public int Tiles = 3;
-    public int MaxMissions = 3;
+    public int MaxMissions = Save.MAX_PLACE_MISSIONS;
     public bool Win = false;
     public bool Lose = false;
     public bool PlayerCapital = false;

@@ -74,7 +74,7 @@ public class Save : Itemable
     public bool lastBattleWon = true;
     public CampainEvent Event = null;
     public int TurnToNextEvent = 3;
-    public int TurnToNextBossMission = 5;
+    public int TurnToNextBossMission = TURN_TO_BOSS_MISSION;
     public int Turns = 0;
     public int bossCost = 50;
 
