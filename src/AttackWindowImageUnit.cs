@@ -20,7 +20,7 @@ public class AttackWindowImageUnit : MonoBehaviour, IPointerClickHandler
         unitHealth.text = Mathf.Floor(unit.unit.UnitState.health).ToString();
         // The bar never drops below 9% so a nearly dead unit stays visible; e.g. 50 of 100 health
         // gives 0.09 + 0.5 * 0.91 = 0.545.
-        healthFill.fillAmount = 0.09f + (unit.unit.UnitState.health / unit.unit.UnitPrefab.health) * (0.91f);
+        healthFill.fillAmount = 0.09f + (unit.unit.UnitState.health / unit.unit.UnitPrefab.health) * 0.91f;
     }
 
     /// <summary>

@@ -81,7 +81,7 @@ public class BattlePlace : MonoBehaviour, ParserInterface
         if (HaveProgressbar)
         {
             // A progressFinish of zero would make the fill NaN or infinite.
-            progresImage.fillAmount = (float)placeProgress.Progress / (float)placeProgress.progressFinish;
+            progresImage.fillAmount = (float)placeProgress.Progress / placeProgress.progressFinish;
             progresText.text = placeProgress.Progress + " / " + placeProgress.progressFinish;
         }
         else

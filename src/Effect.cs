@@ -40,8 +40,7 @@ public abstract class Effect
 
     public void ResetCooldown()
     {
-        int baseCooldown = BaseCooldown();
-        cooldown = baseCooldown;
+        cooldown = BaseCooldown();
     }
 
     virtual protected int GetCooldown()

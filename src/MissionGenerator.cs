@@ -800,7 +800,7 @@ public class MissionGenerator
 
         foreach (var unit in enemies)
         {
-            gold += (int)(unit.GetCostInMission((Save)) * 0.6f);
+            gold += (int)(unit.GetCostInMission(Save) * 0.6f);
         }
 
         // Enemy value is 60% of each unit's cost, then the total is scaled by 0.8 and floored to

@@ -63,9 +63,7 @@ public class PlaceProgress
 
     public override int GetHashCode()
     {
-        int v = -1561864612;
-        v += place.GetHashCode();
-        return v;
+        return -1561864612 + place.GetHashCode();
     }
 
     internal void Tick()

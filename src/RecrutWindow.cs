@@ -90,9 +90,7 @@ public class RecrutWindow : CampainTileWindow, IUnitSelectorCaller
 
         CampainMaster.Instance.SetSelectedUnit(selected);
 
-        string ab = "You can here recruit #yellow=" + selected.type.ToString() + "#.";
-
-        infoText.text = Parse(ab);
+        infoText.text = Parse("You can here recruit #yellow=" + selected.type.ToString() + "#.");
 
         // Old skill icons are cleared before the selected unit's active skills are added.
         for (int i = 0; i < skillParent.transform.childCount; i++)

@@ -55,8 +55,8 @@ public class UIUnitInfo : MonoBehaviour
         {
             // Bars scale horizontally by current/max: Health 3 of 5 gives width 0.6. A max of 0
             // would make the scale divide by zero.
-            health.transform.localScale = new Vector3((float)unitControl.Health / (float)unitControl.MaxHealth, 1, 1);
-            points.transform.localScale = new Vector3((float)unitControl.Points / (float)unitControl.MaxPoints, 1, 1);
+            health.transform.localScale = new Vector3(unitControl.Health / unitControl.MaxHealth, 1, 1);
+            points.transform.localScale = new Vector3((float)unitControl.Points / unitControl.MaxPoints, 1, 1);
             
             if (UnitManager.getInstance().isSelectingUnit() && UnitManager.getInstance().getSelectedUnit() == unitControl)
             {

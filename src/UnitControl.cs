@@ -363,8 +363,8 @@ public class UnitControl : HitBehavior
     private void Update()
     {
         healthInfo.transform.localScale = new Vector3(Health / MaxHealth, 1f, 1f);
-        pointsInfo.transform.localScale = new Vector3((float)Points / (float)MaxPoints, 1f, 1f);
-        healthText.text = Math.Round((double)Health, 1).ToString();
+        pointsInfo.transform.localScale = new Vector3((float)Points / MaxPoints, 1f, 1f);
+        healthText.text = Math.Round(Health, 1).ToString();
         pointsText.text = Points.ToString();
         // Enemy units always show their maximum points rather than the current ones.
         if (primaryParty == "enemy")
@@ -708,7 +708,7 @@ public class UnitControl : HitBehavior
             {
                 return 100;
             }
-            return (int)v;
+            return v;
         }
 
         set => defense = value;

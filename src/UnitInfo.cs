@@ -27,9 +27,8 @@ public class UnitInfo : MonoBehaviour {
             UnitControl unitControl = unitManager.GetHoveredUnit();
             unitInfo.SetActive(true);
             unitNameText.text = unitControl.name;
-            // Fill is a fraction of max health, e.g. 30 of 120 gives 0.25; integers are cast first
-            // so the division is not truncated to zero.
-            unitHealth.value = (float)unitControl.Health / (float)unitControl.MaxHealth;
+            // Fill is a fraction of max health, e.g. 30 of 120 gives 0.25.
+            unitHealth.value = unitControl.Health / unitControl.MaxHealth;
             unitHealthText.text = unitControl.Health + " / " + unitControl.MaxHealth;
 
             if (unitControl.MaxAttacks > 1) {
